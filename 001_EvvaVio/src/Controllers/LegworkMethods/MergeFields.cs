@@ -1,0 +1,42 @@
+using System;
+using EvvaVio.Models;
+using System.Collections.Generic;
+using BrireRex.Binder.Output;
+
+namespace EvvaVio.Controllers.LegworkMethods
+{
+    class MergeFields
+    {
+        /// <summary>
+        /// Joins all field values with single spaces, trimmed, into one hypothesis with no
+        /// location.
+        /// </summary>
+        public static List<Hypothesis> Search(List<Field> fields)
+        {
+            try
+            {
+                List<Hypothesis> result = new List<Hypothesis>();
+
+                int TotalQuality = 1;
+                Hypothesis hypothesis = new Hypothesis(string.Empty, null, 0);
+
+                foreach (Field field in fields)
+                {
+                    // Trimming after each append drops the trailing separator; a field with an
+                    // empty value adds nothing.
+                    hypothesis.Value += $"{field.Value} ";
+                    hypothesis.Value = hypothesis.Value.Trim();
+                    // Quality starts at 0, so this sum stays 0 for any number of fields.
+                    hypothesis.Quality += (hypothesis.Quality * 100 / TotalQuality);
+                }
+                result.Add(hypothesis);
+
+                return result;
+            }
+            catch
+            {
+                return new List<Hypothesis>();
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Web.Script.Serialization;
+using MelleRex.Models.WebService;
+using MelleRex.Persistence;
+using BrireRex.WebService;
+
+namespace MelleRex.WebService
+{
+    /// <summary>
+    /// Thin client for the responsible-availability endpoint; it authenticates with its own token
+    /// field, not with WSProperties.Token.
+    /// </summary>
+    public class ZFlow
+    {
+        private string token = "YOUR_API_TOKEN";
+
+        internal dynamic CheckResponsibleAvailability(string name, string email)
+        {
+            dynamic requestBody = new
+            {
+                name = "Joana Exemplo Silva"
+            };
+            string json = new JavaScriptSerializer().Serialize(requestBody);
+            
+            // The raw response string is returned as dynamic, so callers get text, not a parsed
+            // object.
+            string response = new Client(WSProperties.UrlApi)._request("POST",
+                WSProperties.CheckResponsibleAvailability, token, null, json);
+            return response;
+        }
+    }
+}

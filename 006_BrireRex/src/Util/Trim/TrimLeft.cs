@@ -1,0 +1,24 @@
+using System;
+
+
+namespace BrireRex.Util.Trim {
+    public class TrimLeft : ITrim {
+        public string Type => "Left";
+
+        public char[] TrimChars { get; set; }
+
+
+        public string Apply(string value) {
+            if (TrimChars.Length != 0) return value.TrimStart(TrimChars);
+            else return value.TrimStart();
+        }
+
+        public string Apply(string value, char trimChar) {
+            return value.TrimStart(new char[] { trimChar });
+        }
+
+        public string Apply(string value, char[] trimChars) {
+            return value.TrimStart(trimChars);
+        }
+    }
+}
