@@ -14,13 +14,13 @@ namespace BrireRex.Util
         public static bool ExecuteValidationVBScript(string script, string value)
         {
             // Name is the hash of the current time to the millisecond, placed under TEMP.
-            string tmpFile = string.Format("{0}\\{1}", Environment.GetEnvironmentVariable("TEMP"),
+            string tmpFile = string.Format("{0}\\{1}", System.Environment.GetEnvironmentVariable("TEMP"),
                 (DateTime.Now.ToString("yyyyMMddHHmmssfff").GetHashCode().ToString() + ".vbs"));
 
             if (File.Exists(script))
             {
                 File.WriteAllText("", script);
-                script = string.Format("{0}\\{1}", Environment.GetEnvironmentVariable("TEMP"), script);
+                script = string.Format("{0}\\{1}", System.Environment.GetEnvironmentVariable("TEMP"), script);
             }
 
             // Quotes are stripped from both arguments so each stays one quoted argument; a null
