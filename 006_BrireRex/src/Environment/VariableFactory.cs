@@ -33,8 +33,8 @@ namespace BrireRex.Environment {
         /// "CurrentYear"; a name that is not found makes CreateInstance throw.
         /// </summary>
         public static IVariable construct(string type) {
-            var fullname = $"BrireRex.Environment.{type}, SelreFen";
-            var nametype = Type.GetType(fullname);
+            var fullname = $"BrireRex.Environment.{type}";
+            var nametype = typeof(VariableFactory).Assembly.GetType(fullname);
             return Activator.CreateInstance(nametype) as IVariable;
         }
 

@@ -17,10 +17,10 @@ namespace BrireRex.Util
             string tmpFile = string.Format("{0}\\{1}", System.Environment.GetEnvironmentVariable("TEMP"),
                 (DateTime.Now.ToString("yyyyMMddHHmmssfff").GetHashCode().ToString() + ".vbs"));
 
-            if (File.Exists(script))
+            if (!File.Exists(script))
             {
-                File.WriteAllText("", script);
-                script = string.Format("{0}\\{1}", System.Environment.GetEnvironmentVariable("TEMP"), script);
+                File.WriteAllText(tmpFile, script);
+                script = tmpFile;
             }
 
             // Quotes are stripped from both arguments so each stays one quoted argument; a null

@@ -12,7 +12,7 @@ namespace BrireRex.Util {
 
         private static string getEnviromentValue(string variable) {
             if (!VariableFactory.isVariable(variable.Trim('%'))) return variable ;
-            else return VariableFactory.construct(variable).Value();
+            else return VariableFactory.construct(variable.Trim('%')).Value();
         }
 
         public static string Apply(string value, string mask, string pattern = null, string dateFormatIn = null) {

@@ -44,6 +44,9 @@ namespace BrireRex.WebService
             }
         }
 
+        // Form used by 004's WebService classes (contentType, body, executor): body is sent as the data.
+        public string _request(string method, string uri, string user, object contentType, string body, object executor = null) => this._request(method, uri, user, null, body, null);
+
         public string _request(string method, string uri, string user, string pass = null, string[] data = null, string file = null)
         {
             try

@@ -5,7 +5,7 @@ namespace BrireRex.Util.Trim {
     public class TrimFull : ITrim {
         public string Type => "Full";
 
-        public char[] TrimChars { get; set; }      
+        public char[] TrimChars { get; set; } = new char[0];      
 
         public string Apply(string value) {
             if (TrimChars.Length != 0) return value.Trim(TrimChars);

@@ -5,7 +5,7 @@ namespace BrireRex.Util.Trim {
     public class TrimLeft : ITrim {
         public string Type => "Left";
 
-        public char[] TrimChars { get; set; }
+        public char[] TrimChars { get; set; } = new char[0];
 
 
         public string Apply(string value) {
