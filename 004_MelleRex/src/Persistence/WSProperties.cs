@@ -12,7 +12,11 @@ namespace MelleRex.Persistence
         static int entity_id = 3;
 
         internal static string Token = "<API_TOKEN>";
-        internal static string UrlApi { get { return "http://zflow.workflow.example/api/"; } }
+        /// <summary>
+        /// The appSettings key "UrlApi" (App.config) points the API at another address; without it
+        /// the default below is used.
+        /// </summary>
+        internal static string UrlApi { get; set; } = System.Configuration.ConfigurationManager.AppSettings["UrlApi"] ?? "http://zflow.workflow.example/api/";
 
         internal static string LawsuitsToSync { get { return string.Format("lawsuit/{0}/LawsuitsToSync", entity_id); } }
         internal static string UpdateLawsuitLink { get { return string.Format("lawsuit/{0}/UpdateLawsuitLink", entity_id); } }

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
-using MelleRex.Models.WebService;
 using MelleRex.Persistence;
 using BrireRex.WebService;
 using MelleRex.Models.ZFlow;
-using MelleRex.Services;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using Attachment = MelleRex.Models.ZFlow.Attachment;

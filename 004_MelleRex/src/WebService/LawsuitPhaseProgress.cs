@@ -2,11 +2,8 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Web.Script.Serialization;
-using MelleRex.Models.Xml;
 using MelleRex.Models.ZFlow;
 using MelleRex.Persistence;
-using MelleRex.Types;
-using MelleRex.Utils;
 using BrireRex.WebService;
 
 namespace MelleRex.WebService

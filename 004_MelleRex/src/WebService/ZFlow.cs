@@ -1,5 +1,4 @@
 using System.Web.Script.Serialization;
-using MelleRex.Models.WebService;
 using MelleRex.Persistence;
 using BrireRex.WebService;
 
@@ -17,7 +16,7 @@ namespace MelleRex.WebService
         {
             dynamic requestBody = new
             {
-                name = "Joana Exemplo Silva"
+                name = name
             };
             string json = new JavaScriptSerializer().Serialize(requestBody);
             
