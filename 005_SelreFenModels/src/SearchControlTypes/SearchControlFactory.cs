@@ -9,6 +9,7 @@ namespace SelreFen.Models.SearchControlTypes
         private const string Optional = "OPTIONAL";
         private const string Prohibited = "PROHIBITED";
         private const string Repeating = "REPEATING";
+        private const string TableOfContents = "TABLEOFCONTENTS";
 
         /// <summary>
         /// Matching ignores case. A null argument throws, and unrecognized rule names return null
@@ -26,6 +27,8 @@ namespace SelreFen.Models.SearchControlTypes
                     return new ProhibitedElement();
                 case Repeating:
                     return new RepeatingElement();
+                case TableOfContents:
+                    return new TableOfContents();
                 default:
                     return null;
             }

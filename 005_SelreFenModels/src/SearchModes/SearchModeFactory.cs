@@ -15,6 +15,7 @@ namespace SelreFen.Models.SearchModes
         private const string FirstFound = "FIRSTFOUND";
         private const string MergeFields = "MERGEFIELDS";
         private const string Position = "POSITION";
+        private const string Table = "TABLE";
 
         /// <summary>
         /// Matching ignores case. A null argument throws and unknown names return null. Constraint,
@@ -47,6 +48,8 @@ namespace SelreFen.Models.SearchModes
                     return new MergeFields();
                 case Position:
                     return new Position();
+                case Table:
+                    return new Table();
                 default:
                     return null;
             }

@@ -11,6 +11,7 @@ namespace SelreFen.Models.SearchRelationTypes
         private const string Below = "BELOW";
         private const string LeftOf = "LEFTOF";
         private const string RightOf = "RIGHTOF";
+        private const string TableHeader = "TABLEHEADER";
 
         /// <summary>
         /// Matching ignores case, so "leftOf" and "LEFTOF" both work. A null type throws, and an
@@ -28,6 +29,8 @@ namespace SelreFen.Models.SearchRelationTypes
                     return new LeftOf();
                 case RightOf:
                     return new RightOf();
+                case TableHeader:
+                    return new TableHeader();
                 default:
                     return null;
             }

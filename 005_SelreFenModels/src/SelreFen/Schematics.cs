@@ -5,7 +5,6 @@ using System.Xml;
 
 using BrireRex.Basic;
 using BrireRex.Util;
-using BrireRex.Cryptography.Data;
 
 using SelreFen.Models;
 using SelreFen.Models.SearchConstraintTypes;
@@ -267,6 +266,14 @@ namespace Models
               searchexcludedelements.Add(searchexcludedelement.InnerText);
             }
           }
+          var requiredsearchelements = new List<string>();
+          if(field.SelectSingleNode("search-options").SelectSingleNode("required-search-elements") != null)
+          {
+            foreach (XmlElement requiredsearchelement in field.SelectSingleNode("search-options").SelectSingleNode("required-search-elements").SelectNodes("element"))
+            {
+              requiredsearchelements.Add(requiredsearchelement.InnerText);
+            }
+          }
           // Defaults when an element is absent: text fields become empty, export and verification
           // become true, and a missing search-control gives a null SearchControl. Boolean.Parse
           // accepts "True" and "False" in any case, which matches what bool.ToString writes.
@@ -292,11 +299,12 @@ namespace Models
                                                                                                     Boolean.Parse(field.SelectSingleNode("search-options").SelectSingleNode("whole-words-only") != null ? field.SelectSingleNode("search-options").SelectSingleNode("whole-words-only").InnerText : "true"),
                                                                                                     field.SelectSingleNode("search-options").SelectSingleNode("min-number-of-lines") != null ? Int32.Parse(field.SelectSingleNode("search-options").SelectSingleNode("min-number-of-lines").InnerText) : 0,
                                                                                                     field.SelectSingleNode("search-options").SelectSingleNode("max-number-of-lines") != null ? Int32.Parse(field.SelectSingleNode("search-options").SelectSingleNode("max-number-of-lines").InnerText) : 0,
-                                                                                                    field.SelectSingleNode("search-options").SelectSingleNode("max-number-of-lines") != null ? Int32.Parse(field.SelectSingleNode("search-options").SelectSingleNode("max-number-of-lines").InnerText) : 0,
+                                                                                                    field.SelectSingleNode("search-options").SelectSingleNode("max-space-length") != null ? Int32.Parse(field.SelectSingleNode("search-options").SelectSingleNode("max-space-length").InnerText) : 0,
                                                                                                     field.SelectSingleNode("search-options").SelectSingleNode("max-percentage-of-errors") != null ? Int32.Parse(field.SelectSingleNode("search-options").SelectSingleNode("max-percentage-of-errors").InnerText) : 0,
                                                                                                     field.SelectSingleNode("search-options").SelectSingleNode("max-number-of-errors") != null ? Int32.Parse(field.SelectSingleNode("search-options").SelectSingleNode("max-number-of-errors").InnerText) : 0,
                                                                                                     searchvalues.ToArray(),
-                                                                                                    searchexcludedelements)
+                                                                                                    searchexcludedelements,
+                                                                                                    requiredsearchelements)
                                                                                 : null,
                                 new SearchConstraints(searchareas, excludedelements),
                                 new SearchRelations(relations, nearest)));
@@ -501,6 +509,7 @@ namespace Models
       public int MaxNumberOfErrors { get; set; }
       public List<string> SearchValues { get; set; }
       public List<string> ExcludedElements { get; set; }
+      public List<string> RequiredSearchElements { get; set; }
 
       /// <summary>
       /// A null array of search values becomes a new empty list, and an array that is passed is
@@ -522,7 +531,8 @@ namespace Models
                             int maxerrorpercentage = 0,
                             int maxnumberoferrors = 0,
                             string[] searchvalues = null,
-                            List<string> excludedElements = null)
+                            List<string> excludedElements = null,
+                            List<string> requiredSearchElements = null)
       {
         SearchMode = mode;
         ContentType = type;
@@ -541,6 +551,7 @@ namespace Models
         if (searchvalues != null) SearchValues = searchvalues.ToList();
         else SearchValues = new List<string>();
         ExcludedElements = excludedElements != null ? excludedElements : new List<string>();
+        RequiredSearchElements = requiredSearchElements != null ? requiredSearchElements : new List<string>();
       }
 
       /// <summary>
@@ -562,6 +573,7 @@ namespace Models
         MaxErrorsPercentage = 0;
         MaxNumberOfErrors = 0;
         SearchValues = new List<string>();
+        RequiredSearchElements = new List<string>();
       }
       
       public XmlElement Save(XmlDocument context)
@@ -576,12 +588,14 @@ namespace Models
         var maxlength = context.CreateElement("max-length");
         var minlength = context.CreateElement("min-length");
         var maxnumberoflines = context.CreateElement("max-number-of-lines");
+        var maxspacelength = context.CreateElement("max-space-length");
         var minnumberoflines = context.CreateElement("min-number-of-lines");
         var maxspacebetweenwords = context.CreateElement("max-space-between-words");
         var maxnumberoferrors = context.CreateElement("max-number-of-errors");
         var maxpercentageoferrors = context.CreateElement("max-percentage-of-errors");
         var searchvalues = context.CreateElement("search-values");
         var excludeElements = context.CreateElement("excluded-elements");
+        var requiredElements = context.CreateElement("required-search-elements");
         // The mode and content-type texts are fed back through SearchModeFactory and
         // ContentTypeFactory on load, so they must be values those factories accept.
         mode.InnerText = SearchMode.Mode;
@@ -594,6 +608,7 @@ namespace Models
         maxlength.InnerText = MaxLength.ToString();
         minlength.InnerText = MinLength.ToString();
         maxnumberoflines.InnerText = MaxNumberOfLines.ToString();
+        maxspacelength.InnerText = MaxSpaceLength.ToString();
         minnumberoflines.InnerText = MinNumberOfLines.ToString();
         maxspacebetweenwords.InnerText = MaxSpaceBetweenWords.ToString();
         maxnumberoferrors.InnerText = MaxNumberOfErrors.ToString();
@@ -611,6 +626,11 @@ namespace Models
           elem.InnerText = element;
           excludeElements.AppendChild(elem);
         });
+        RequiredSearchElements.ForEach(element => {
+          var elem = context.CreateElement("element");
+          elem.InnerText = element;
+          requiredElements.AppendChild(elem);
+        });
         searchoptions.AppendChild(mode);
         searchoptions.AppendChild(rect);
         searchoptions.AppendChild(contenttype);
@@ -620,12 +640,14 @@ namespace Models
         searchoptions.AppendChild(maxlength);
         searchoptions.AppendChild(minlength);
         searchoptions.AppendChild(maxnumberoflines);
+        searchoptions.AppendChild(maxspacelength);
         searchoptions.AppendChild(minnumberoflines);
         searchoptions.AppendChild(maxspacebetweenwords);
         searchoptions.AppendChild(maxnumberoferrors);
         searchoptions.AppendChild(maxpercentageoferrors);
         searchoptions.AppendChild(searchvalues);
         searchoptions.AppendChild(excludeElements);
+        searchoptions.AppendChild(requiredElements);
         return (searchoptions);
       }
     }
