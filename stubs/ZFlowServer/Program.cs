@@ -14,7 +14,7 @@ namespace ZFlowServer
     {
         private static void Main(string[] args)
         {
-            var server = new Server();
+            var server = new Server { Log = true };
             if (args.Length > 1)
             {
                 var seed = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(File.ReadAllText(args[1]));

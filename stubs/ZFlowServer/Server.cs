@@ -24,6 +24,8 @@ namespace ZFlowServer
         /// <summary>Names of responsibles that CheckResponsibleAvailability reports as not available.</summary>
         public HashSet<string> Absent { get; } = new HashSet<string>();
         public string Url { get; private set; }
+        /// <summary>Writes one line per request to the console (the program sets it).</summary>
+        public bool Log { get; set; }
 
         /// <summary>Stores a record of a kind (Activity, Lawsuit, LawsuitPhase, LawsuitPhaseProgress, LawsuitDemand).</summary>
         public void Add(string kind, object record)
@@ -78,6 +80,7 @@ namespace ZFlowServer
             }
             catch (KeyNotFoundException e) { code = 404; reply = e.Message; }
             catch (Exception e) { code = 400; reply = e.Message; }
+            if (Log) Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + code);
             byte[] bytes = Encoding.UTF8.GetBytes(reply as string ?? json.Serialize(reply));
             try
             {
