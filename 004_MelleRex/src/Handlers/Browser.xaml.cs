@@ -25,16 +25,14 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
-using MelleRex.Con.PJe;
 using MelleRex.Helpers;
 using MelleRex.Models.AASP;
 using MelleRex.Models.Search;
 using MelleRex.Models.Source;
 using MelleRex.Models.ZFlow;
 using MelleRex.Persistence;
-using MelleRex.Persistence.Logs;
-using MelleRex.Traceability;
-using MelleRex.ZionExchangeManagement;
+using static MelleRex.Persistence.Logs;
+using MelleRex.FenrelorExchangeManagement;
 using Action = MelleRex.Models.Source.Action;
 using Attachment = MelleRex.Models.ZFlow.Attachment;
 using Element = MelleRex.Models.Search.Element;
@@ -988,7 +986,7 @@ namespace MelleRex.Handlers
                 string subFolder = activity.Action == "Sharepoint" ? "Anexos Recebidos" : "Anexos Enviados";
                 string folderPath = activity.Attachments.Count() == 0 ? folder : $"{folder}/{subFolder}";
 
-                ZionSharePointManager sharepointManager = new ZionSharePointManager(GalvaVioSharePoint.UserName, GalvaVioSharePoint.Password);
+                FenrelorSharePointManager sharepointManager = new FenrelorSharePointManager(GalvaVioSharePoint.UserName, GalvaVioSharePoint.Password);
                 sharepointManager.ConnectToSharePointOnline(GalvaVioSharePoint.ConsultaUrl);
                 List documents = sharepointManager.GetCollection("Documentos");
 
@@ -1068,7 +1066,7 @@ namespace MelleRex.Handlers
                     // attachments it goes in the received or sent subfolder, chosen by whether a
                     // reply exists.
                     string folderPath = activity.Attachments.Count() == 0 ? folder : $"{folder}/{subFolder}";
-                    ZionSharePointManager sharepointManager = new ZionSharePointManager(GalvaVioSharePoint.UserName, GalvaVioSharePoint.Password);
+                    FenrelorSharePointManager sharepointManager = new FenrelorSharePointManager(GalvaVioSharePoint.UserName, GalvaVioSharePoint.Password);
                     sharepointManager.ConnectToSharePointOnline(GalvaVioSharePoint.ConsultaUrl);
                     List documents = sharepointManager.GetCollection("Documentos");
 

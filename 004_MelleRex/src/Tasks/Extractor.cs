@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MelleRex.Models.Items;
 using MelleRex.Models.Process;
-using MelleRex.Services;
 using BrireRex.Binder.Output;
 using BrireRex.Binder.OCR;
 using ZionFoundation.Threading;
@@ -14,7 +13,6 @@ using System.Windows;
 using System.Web.Script.Serialization;
 using System.Text.Json;
 using Newtonsoft.Json;
-using MelleRex.Models.WebService;
 using MelleRex.WebService;
 using File = MelleRex.Models.Items.File;
 

@@ -1,6 +1,5 @@
 using System;
 using MelleRex.Models.Process;
-using MelleRex.Services;
 using MelleRex.Handlers;
 using MelleRex.Persistence;
 using System.IO;

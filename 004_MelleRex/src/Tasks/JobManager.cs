@@ -33,11 +33,12 @@ namespace MelleRex.Tasks
         private MelleRex.Tasks.Output TOutput;
         private Synchronizer TSynchronizer;
         
-        private string sync = "Activities";
+        private string sync;
 
-        public JobManager(Workflow workflow, bool execute = true)
+        public JobManager(Workflow workflow, bool execute = true, string sync = "Activities")
         {
             this.workflow = workflow;
+            this.sync = sync;
             this.interval = 60000;
             this.TInput = new Input();
             this.TExtractor = new Extractor();

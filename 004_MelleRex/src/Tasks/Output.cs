@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MelleRex.Models.Items;
 using MelleRex.Models.Source;
-using MelleRex.Services;
 using BrireRex.Binder.Output;
 using MelleRex.Handlers;
 using MelleRex.Persistence;

@@ -6,7 +6,6 @@ using MelleRex.Handlers;
 using MelleRex.Models.Source;
 using MelleRex.Models.ZFlow;
 using MelleRex.Persistence;
-using MelleRex.Utilities.Extensions;
 
 namespace MelleRex.Tasks
 {

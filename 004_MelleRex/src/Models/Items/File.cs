@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using FenrelorFoundation.Components;
+using ZionFoundation.Components;
 using BrireRex.Binder.OCR;
 using BrireRex.Binder.Output;
 using BrireRex.Binder.Verified;
@@ -11,7 +11,7 @@ namespace MelleRex.Models.Items
     /// A processed file plus sibling files with the same name: .ocr for OCR text, .ztd for
     /// extracted metadata and .vrf for manual verification.
     /// </summary>
-    public class File: FenrelorFoundation.Components.File, IDisposable
+    public class File: ZionFoundation.Components.File, IDisposable
     {
         private BrireRex.Binder.OCR.Document ocrObject;
         private BrireRex.Binder.Output.Document metaObject;
@@ -114,7 +114,7 @@ namespace MelleRex.Models.Items
             }
         }
         /// <summary>
-        /// File is a instance of FenrelorFoundation.Components.File that is transformed in Robot File
+        /// File is a instance of ZionFoundation.Components.File that is transformed in Robot File
         /// </summary>
         public File(string path) : base(path)
         {
