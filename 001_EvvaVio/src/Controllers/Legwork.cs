@@ -184,6 +184,24 @@ namespace EvvaVio.Controllers
                         }
                     }
                     break;
+                case "BetweenTextVertical":
+                    // Words between the first relation's field (above) and the second's (below),
+                    // inside the field's own rectangle.
+                    if (field.SearchRelations.Relations.Count == 2)
+                    {
+                        var first = EvvaVio.Controllers.LegworkFilters.Title.Go(found, field.SearchRelations.Relations[0].Reference, true);
+                        var last = EvvaVio.Controllers.LegworkFilters.Title.Go(found, field.SearchRelations.Relations[1].Reference, true);
+                        limit = new Location(-1, -1, -1, -1);
+
+                        foreach (string value in field.SearchOptions.SearchValues)
+                        {
+                            if (first != null && last != null)
+                                options.Add(BetweenTextVertical.Search(page, first.Position, last.Position, field.SearchOptions));
+                            if (options.Count > 0)
+                                break;
+                        }
+                    }
+                    break;
                 case "ConstantValue":
                     options.AddRange(ConstantValue.Search(field.SearchOptions.SearchValues));
                     break;

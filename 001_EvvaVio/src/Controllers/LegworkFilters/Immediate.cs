@@ -95,7 +95,7 @@ namespace EvvaVio.Controllers.LegworkFilters
                     distance = possibilities.Select(p => Closest(Distance(p.Location.Left, reference.X), Distance(p.Location.Right, reference.X))).Min();
 
                     return Quality.Higher(possibilities.Where(p => Closest(Distance(p.Location.Left, reference.X), Distance(p.Location.Right, reference.X)) == distance).ToList());
-                case "Point":
+                case "Points":
                     // Point distance is the sum of the vertical and horizontal gaps, for example 3
                     // plus 4 gives 7, not 5.
                     distance = possibilities.Select(p => Closest(Distance(p.Location.Top, reference.Y), Distance(p.Location.Bottom, reference.Y)) + Closest(Distance(p.Location.Left, reference.X), Distance(p.Location.Right, reference.X))).Min();

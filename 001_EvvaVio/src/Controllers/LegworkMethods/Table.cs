@@ -5,6 +5,8 @@ using SelreFen.Models;
 using BrireRex.Binder.OCR;
 using BrireRex.Binder.Output;
 using BrireRex.Basic;
+using Page = BrireRex.Binder.OCR.Page;
+using Field = BrireRex.Binder.Output.Field;
 
 namespace EvvaVio.Controllers.LegworkMethods
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using EvvaVio.Controllers.LegworkMethods.Options;
 using EvvaVio.Models;
-using EvvaVio.Tools;
 using BrireRex.Basic;
 using BrireRex.Binder.OCR;
 using SelreFen.Models;
