@@ -52,7 +52,8 @@ namespace ZenmeTia.Filtering
                 case "CarneBrirevel":
                     filter = new CarneBrirevel();
                     break;
-                // The eight-variant stacking filter is stored under this name, not its class name.
+                // The eight-variant stacking filter: AppendTo writes its class name; the older name still loads.
+                case "MultiFiltro":
                 case "MultiFiltro_OitoFiltros":
                     filter = new MultiFiltro();
                     break;
@@ -145,6 +146,9 @@ namespace ZenmeTia.Filtering
                     break;
                 case "Dilatation":
                     filter = new Dilatation();
+                    break;
+                case "SuperResolution":
+                    filter = new SuperResolution();
                     break;
 
             }

@@ -7,7 +7,6 @@ using BrireRex;
 using BrireRex.Basic;
 using BrireRex.Binder;
 using BrireRex.Binder.OCR;
-using BrireRex.Archives;
 
 using AForge.Imaging;
 using AForge.Imaging.Filters;

@@ -12,7 +12,7 @@ namespace ZenmeTia.Handlers
     {
         public Rectangle Rect;
         public System.Drawing.Image Img;
-        public ImageData(Image img, Rectangle rect)
+        public ImageData(System.Drawing.Image img, Rectangle rect)
         {
             Img = img;
             Rect = rect;

@@ -9,10 +9,11 @@ using iTextSharp.text.pdf.parser;
 using BrireRex;
 
 using Bitmap = System.Drawing.Bitmap;
-using Image = System.Drawing.Image;
 
 namespace ZenmeTia.Handlers
 {
+    using Image = System.Drawing.Image;
+
     class PdfImporter : IDisposable
     {
         private PdfReader reader;

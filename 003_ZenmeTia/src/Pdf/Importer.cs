@@ -95,7 +95,7 @@ namespace ZenmeTia.Pdf
         /// </summary>
         public Bitmap GenerateBitmapFromPage(int index)
         {
-            using (var document = PdfDocument.Load(path))
+            using (var document = PdfiumViewer.PdfDocument.Load(path))
             {
                 return (Bitmap)document.Render(index, 300, 300, PdfRenderFlags.CorrectFromDpi);
             }

@@ -9,6 +9,8 @@ using BrireRex.Binder.OCR;
 
 namespace ZenmeTia.Pdf.Text
 {
+    using Line = BrireRex.Binder.OCR.Line;
+
     /// <summary>
     /// Collects text chunks per baseline, keyed by the negated baseline Y, so the sorted dictionary
     /// yields lines from the top of the page down.
@@ -117,7 +119,7 @@ namespace ZenmeTia.Pdf.Text
                 if (paragraphs.Count > 0)
                     areas.Add(new Area(1, new Location(paragraphs.First().Location.Top, paragraphs.Last().Location.Right, paragraphs.First().Location.Bottom, paragraphs.First().Location.Left), paragraphs));
 
-                Page page = new Page(0, "", areas);
+                Page page = new Page(0, "", areas, new List<Barcode>());
 
                 return page;
             }

@@ -12,6 +12,8 @@ using System;
 
 namespace ZenmeTia.Pdf.Text
 {
+    using Line = BrireRex.Binder.OCR.Line;
+
     internal class StringAndRect
     {
         public StringAndRect(string value, Location location)
@@ -169,7 +171,7 @@ namespace ZenmeTia.Pdf.Text
                                                        parags.First().Location.Bottom,
                                                        parags.First().Location.Left), parags));
 
-                    Page page = new Page(0, "", areas);
+                    Page page = new Page(0, "", areas, new List<Barcode>());
 
                     return page;
                 }
