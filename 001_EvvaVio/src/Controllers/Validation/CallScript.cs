@@ -34,6 +34,7 @@ namespace EvvaVio.Controllers.Validation
             {
                 p.Start();
                 string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
 
                 if (File.Exists(fileName))
                     File.Delete(fileName);
