@@ -366,7 +366,6 @@ namespace ZenmeTia
                 this.stream.Close();
 
             GC.Collect();
-            GC.WaitForFullGCComplete();
         }
     }
 }

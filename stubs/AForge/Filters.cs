@@ -117,13 +117,15 @@ namespace AForge.Imaging.Filters
         }
     }
 
-    /// <summary>8bpp: pixels at or above the threshold turn white, the rest black.</summary>
+    /// <summary>
+    /// Pixels at or above the threshold turn white, the rest black. Meant for 8bpp; a colour image (what libgdiplus
+    /// hands back when asked to Clone into 8bpp) is thresholded channel by channel.
+    /// </summary>
     public class Threshold : BaseInPlaceFilter
     {
         public int ThresholdValue { get; set; }
         public Threshold() : this(128) { }
         public Threshold(int threshold) { ThresholdValue = threshold; }
-        protected override void Check(Bitmap image) { Pixels.RequireGray(image); }
         private protected override void Process(Pixels p) { EachChannel(p, (v, c) => (byte)(v >= ThresholdValue ? 255 : 0)); }
     }
 
@@ -343,7 +345,7 @@ namespace AForge.Imaging.Filters
         public Bitmap Apply(Bitmap image)
         {
             int bpp = Pixels.BytesPerPixel(image.PixelFormat);
-            double rad = -Angle * System.Math.PI / 180, cos = System.Math.Cos(rad), sin = System.Math.Sin(rad);
+            double rad = Angle * System.Math.PI / 180, cos = System.Math.Cos(rad), sin = System.Math.Sin(rad);
             int w = image.Width, h = image.Height;
             int nw = (int)System.Math.Round(System.Math.Abs(w * cos) + System.Math.Abs(h * sin));
             int nh = (int)System.Math.Round(System.Math.Abs(w * sin) + System.Math.Abs(h * cos));
@@ -419,7 +421,7 @@ namespace AForge.Imaging.Filters
             }
             var hs = f(h, s);
             h = hs.Item1 / 360; s = hs.Item2;
-            if (s == 0) return Color.FromArgb(r, g, b);
+            if (s == 0) { byte v = (byte)System.Math.Round(l * 255); return Color.FromArgb(v, v, v); }
             double q = l < 0.5 ? l * (1 + s) : l + s - l * s, p = 2 * l - q;
             Func<double, byte> ch = t =>
             {

@@ -10,12 +10,12 @@ namespace ZenmeTia.Filtering
         public override Bitmap Apply(Bitmap bitmap)
         {
             Rectangle rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-            // The skew checker reads 8bpp data; the lock requests that format regardless of the
-            // stored one.
-            BitmapData bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
+            // The skew checker reads 8bpp data, so a colour page is measured on a grayscale copy.
+            Bitmap gray = bitmap.PixelFormat == PixelFormat.Format8bppIndexed ? bitmap : AForge.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(bitmap);
+            BitmapData bitmapData = gray.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
             DocumentSkewChecker skewChecker = new DocumentSkewChecker();
             double angle = skewChecker.GetSkewAngle(bitmapData);
-            bitmap.UnlockBits(bitmapData);
+            gray.UnlockBits(bitmapData);
 
             // Rotating by the negative skew angle straightens the text; the exposed corners are
             // filled white.

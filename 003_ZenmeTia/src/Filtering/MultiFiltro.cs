@@ -17,16 +17,14 @@ namespace ZenmeTia.Filtering
     {
         public override Bitmap Apply(Bitmap bitmap)
         {
-            // Functions run in list order, so each one sees the output of the previous one.
+            // Each function gets the same page; the page and the results are stacked in list order.
             List<Func<Bitmap, Bitmap>> functions = new List<Func<Bitmap, Bitmap>>() 
             {
                  MultiFiltro.Deskewing2_Grayscale,
                  MultiFiltro.RotateBicubic_0
             };
 
-            // The chained result is not assigned, so the returned bitmap is the input object.
-            MultiFiltro.ApplyFilterList(bitmap, functions);
-            return bitmap;
+            return MultiFiltro.ApplyFilterList(bitmap, functions);
         }
     }
 
@@ -41,8 +39,7 @@ namespace ZenmeTia.Filtering
                 MultiFiltro.RotateBicubic_1
             };
 
-            MultiFiltro.ApplyFilterList(bitmap, functions);
-            return bitmap;
+            return MultiFiltro.ApplyFilterList(bitmap, functions);
         }
     }
 
@@ -62,8 +59,7 @@ namespace ZenmeTia.Filtering
                     MultiFiltro.RotateBicubic_1,
             };
 
-            MultiFiltro.ApplyFilterList(bitmap, functions);
-            return bitmap;
+            return MultiFiltro.ApplyFilterList(bitmap, functions);
         }
     }
 }

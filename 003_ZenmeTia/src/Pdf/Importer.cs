@@ -64,6 +64,9 @@ namespace ZenmeTia.Pdf
 
                 //Bitmap -> Definindo sua altura para o maior height.
                 Bitmap union = new Bitmap((int)(maxX - minX), (int)(maxHeight - minY));
+                // The 96 dpi GDI+ gives a new bitmap on Windows; libgdiplus without a display gives 0, which
+                // SetResolution in Image.At rejects.
+                union.SetResolution(96, 96);
 
                 using (var gr = Graphics.FromImage(union))
                 {
@@ -72,10 +75,10 @@ namespace ZenmeTia.Pdf
                     for (int s = 0; s < listener.Images.Count(); s++)
                     {
                         // The PDF y axis points up, so each image is placed at union height minus
-                        // its top edge. For example, a union height of 1000 with Y 100 and Height
-                        // 200 draws at y 700.
-                        var y = union.Height - ((int)Math.Floor((double)(rects[s].Y + rects[s].Height)));
-                        gr.DrawImage((Bitmap)listener.Images[s].Img, new Rectangle(rects[s].X, y, rects[s].Width, rects[s].Height));
+                        // its top edge, both measured from the union's corner (minX, minY). For
+                        // example, a union height of 1000 from minY 0 with Y 100 and Height 200 draws at y 700.
+                        var y = union.Height - ((int)Math.Floor((double)(rects[s].Y + rects[s].Height - minY)));
+                        gr.DrawImage((Bitmap)listener.Images[s].Img, new Rectangle(rects[s].X - (int)minX, y, rects[s].Width, rects[s].Height));
                     }
                 }
 
@@ -125,7 +128,6 @@ namespace ZenmeTia.Pdf
 
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            GC.WaitForFullGCComplete();
         }
     }
 }
