@@ -22,9 +22,9 @@ namespace EvvaVio.Controllers.LegworkMethods
 
                 foreach (Field field in fields)
                 {
-                    // Trimming after each append drops the trailing separator; a field with an
-                    // empty value adds nothing.
-                    hypothesis.Value += $"{field.Value} ";
+                    // The separator goes before each value and trimming drops it for the first one;
+                    // a field with an empty value adds nothing.
+                    hypothesis.Value += $" {field.Value}";
                     hypothesis.Value = hypothesis.Value.Trim();
                     // Quality starts at 0, so this sum stays 0 for any number of fields.
                     hypothesis.Quality += (hypothesis.Quality * 100 / TotalQuality);
