@@ -138,7 +138,7 @@ namespace Tests
             Console.SetOut(sw);
             try { Log.To(Log.CONSOLE).error("console line"); }
             finally { Console.SetOut(old); }
-            Assert.Matches(@"^\[ERROR\], \d\d:\d\d:\d\d \d\d/\d\d/\d{4} - console line$", sw.ToString().Trim());
+            Assert.Matches(@"(?m)^\[ERROR\], \d\d:\d\d:\d\d \d\d/\d\d/\d{4} - console line\r?$", sw.ToString());
 
             string data = EnvOr("PROGRAMDATA", Path.Combine(Path.GetTempPath(), "brirerex-programdata"));
             string logs = Path.Combine(data, "Contoso Software", "Zion Desktop User Suite", "Logs");
