@@ -473,7 +473,8 @@ namespace MelleRex.Handlers
 
         /// <summary>
         /// Strips CRLF, formats keys that contain "valor" as pt-BR currency without the symbol, and
-        /// maps the risk rating to 1–3. The risk mapping reads the untrimmed original value.
+        /// maps the risk rating to 1–3. The risk mapping reads the untrimmed original value; the key
+        /// is compared with its spaces as underscores, as the dictionary stores it.
         /// </summary>
         private string valueHelper(KeyValuePair<string, string> pair)
         {
@@ -482,7 +483,7 @@ namespace MelleRex.Handlers
             {
                 preview = currencyHelper(preview);
             }
-            if (pair.Key.ToLower() == "análise_de_risco")
+            if (pair.Key.ToLower().Replace(' ', '_') == "análise_de_risco")
             {
                 preview = translateAnaliseDeRisco(pair.Value);
             }
@@ -759,7 +760,7 @@ namespace MelleRex.Handlers
 
                 // Builds a "Verificar" activity from scraped values. Missing required keys throw
                 // before the record is saved. Failures in createActivity are swallowed, and the
-                // file is marked INTEGRATED either way.
+                // file is marked INTEGRATED and moved to outputPath either way.
                 Activity activity = new Activity();
                 activity.Date = dictionaryValues["ActivityDate"];
                 activity.DateFinal = dictionaryValues["ActivityDate"];
@@ -789,6 +790,7 @@ namespace MelleRex.Handlers
                     file.METAObject.Status = "INTEGRATED";
                     file.METAObject.Save(file.META);
                     file.Status = "INTEGRATED";
+                    file.Move(outputPath);
                 }
             });
             Main.Start();
@@ -1119,6 +1121,7 @@ namespace MelleRex.Handlers
                     string subjectToSend = subject;
                     string bodyToSend = emailText;
                     string eml_temp_path = "C:\\Temp\\Email";
+                    Directory.CreateDirectory(eml_temp_path);
 
                     // The message is written as an .eml into the pickup folder rather than sent.
                     // The newest file in that folder is then taken as the one just written, so
@@ -2030,8 +2033,6 @@ namespace MelleRex.Handlers
                 element.click();
                 if (elementTemp != null)
                 {
-                    var tempText = ((HTMLDocument)(elementTemp as mshtml.HTMLDocument)).body.innerText;
-                    var firstCheckText = ((HTMLDocument)(getHTMLElements(action.Check).First() as mshtml.HTMLDocument)).body.innerText;
                     while (CQuery.CompareInnerHtmlByElements(elementTemp, getHTMLElements(action.Check).First()))
                     {
                         Thread.Sleep(200);
@@ -2392,7 +2393,8 @@ namespace MelleRex.Handlers
                     }
                     else
                     {
-                        preview += DictionaryValues[afterRemoved];
+                        // The two date inputs get the business-day shift of Action.ReplaceWithDictionary.
+                        preview += new Action { Where = action.Where }.ReplaceWithDictionary("{" + afterRemoved + "}", DictionaryValues);
                     }
                 }
 

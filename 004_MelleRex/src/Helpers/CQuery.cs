@@ -16,23 +16,6 @@ namespace MelleRex.Helpers
         public static bool CompareInnerHtmlByElements(IHTMLElement element1, IHTMLElement element2)
         {
 
-            string htmlDecoded1, htmlDecoded2;
-
-			try
-			{
-				// Each argument must cast to HTMLDocument and have a body, or the exception is
-				// rethrown. The result still depends only on innerHTML.
-				var bodyText1 = (element1 as HTMLDocument).body.innerText;
-				var bodyText2 = (element2 as HTMLDocument).body.innerText;
-			}
-			catch(Exception exc)
-			{
-				throw;
-			}
-
-			htmlDecoded1 = ((HTMLDocument)element1.document.body.document).body.innerText;
-			htmlDecoded2 = ((HTMLDocument)element2.document.body.document).body.innerText;
-
 			return element1.innerHTML == element2.innerHTML;
         }
 
