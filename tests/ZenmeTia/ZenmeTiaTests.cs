@@ -306,17 +306,19 @@ namespace Tests.ZenmeTia
             Assert.Single(new Profile().Apply(Sample()));
         }
 
-        [Fact]
-        public void AutoRotateTurnsAPageLyingAt90Degrees()
+        [Theory]
+        [InlineData(RotateFlipType.Rotate90FlipNone)]
+        [InlineData(RotateFlipType.RotateNoneFlipNone)]
+        public void AutoRotateTurnsAPageLyingAt90DegreesAndLeavesAnUprightOne(RotateFlipType lies)
         {
             var upright = TextPage();
-            var lying = (Bitmap)upright.Clone();
-            lying.RotateFlip(RotateFlipType.Rotate90FlipNone);
+            var page = (Bitmap)upright.Clone();
+            page.RotateFlip(lies);
 
-            var turned = IFilter.build("AutoRotate").Apply(lying);
+            var turned = IFilter.build("AutoRotate").Apply(page);
 
             Assert.Equal(upright.Size, turned.Size);
-            // The first line of text is back at the top-left.
+            // The first line of text is at the top-left, as on the upright page.
             Assert.True(Enumerable.Range(30, 300).Count(x => Luma(turned.GetPixel(x, 60)) < 100) > 20);
         }
     }

@@ -42,8 +42,9 @@ namespace ZenmeTia.Filtering
         public static void FixImageOrientation(Bitmap image)
         {
             // Needs a tessdata folder relative to the working directory holding these language
-            // files and osd data.
-            using (var tesseractEngine = new TesseractEngine("./tessdata", "por+por2+por3+osd"))
+            // files and osd data. osd comes first: orientation is detected with the first language's
+            // classifier, and por data without the legacy model (Debian's) gives no orientation.
+            using (var tesseractEngine = new TesseractEngine("./tessdata", "osd+por+por2+por3"))
             {
                 using (var page = tesseractEngine.Process(image, pageSegMode: PageSegMode.AutoOsd))
                 {
@@ -57,7 +58,9 @@ namespace ZenmeTia.Filtering
                         // evidence.
                         if (orientation != 0 && cNovo > 1)
                         {
-                            image.RotateFlip(GetRotateFlipType(orientation));
+                            // Tesseract gives how far the page is turned clockwise; turning it back
+                            // takes the rest of the circle.
+                            image.RotateFlip(GetRotateFlipType(360 - orientation));
                         }
                     }
                     catch 
