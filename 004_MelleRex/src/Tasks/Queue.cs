@@ -16,7 +16,6 @@ namespace MelleRex.Tasks
     internal class Queue : Thread
     {
         Workflow roadmap;
-        public System.Windows.Controls.Control control;
 
         public Queue(Workflow roadmap)
         {
