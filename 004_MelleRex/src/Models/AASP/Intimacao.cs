@@ -5,7 +5,7 @@ namespace MelleRex.Models.AASP
 {
     public class Intimacao
     {
-        private string rodape;
+        private string rodape = string.Empty;
         public Jornal Jornal { get; set; }
 
         public string Titulo { get; set; }
