@@ -119,5 +119,33 @@ namespace Tests.MelleRex
             var unknown = new global::BrireRex.Binder.Output.Document(unmatched.META, false).Pages.Single();
             Assert.Equal(("UNKWON", 1), (unknown.Type, unknown.Index));
         }
+
+        [Fact]
+        public void FiledFileMovesWithItsZtdAndLeavesTheQueue()
+        {
+            new Extractor().Execute(Ocr("a", "1234567-12.2024.8.26.0100"), new List<SelreFen.Schematics> { Blueprint });
+            var workflow = EmptyWorkflow();
+            workflow.Folders.Add(new Folder(dir, false));
+            var queue = workflow.Queue;
+            WaitFor(() => workflow.Queues.Integration.Count == 1);
+            string done = Path.Combine(dir + "-done", "AASP");
+            Directory.CreateDirectory(done);
+            try
+            {
+                // As Browser.ExecuteAndMove ends a filing.
+                var file = workflow.Queues.Integration.Single();
+                file.METAObject.Status = "INTEGRATED";
+                file.METAObject.Save(file.META);
+                file.Move(done);
+
+                Assert.Equal(new[] { "a.ocr", "a.ztd" }, Directory.GetFiles(done).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal("INTEGRATED", new File(Path.Combine(done, "a.ocr")).Status);
+                Assert.Empty(workflow.Queues.Files);
+            }
+            finally
+            {
+                Directory.Delete(dir + "-done", true);
+            }
+        }
     }
 }
