@@ -15,6 +15,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Jobs that reach outside the process (HTTP, files under settings, event log, cscript); one class so they run one at a time.</summary>
+    [Collection("SharePointLocalRoot")]
     public class BrireRexServiceTests
     {
         /// <summary>Serves 127.0.0.1 on a free port: "/fail" answers 500, any other path echoes "METHOD path auth body".</summary>

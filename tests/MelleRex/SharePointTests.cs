@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+using global::MelleRex.FenrelorExchangeManagement;
+
+namespace Tests.MelleRex
+{
+    /// <summary>The SharePoint part of Browser.UploadAttachments, on the local SharePoint stand-in.</summary>
+    [Collection("SharePointLocalRoot")]
+    public class SharePointTests
+    {
+        [Fact]
+        public void UploadAttachmentsBuildsTheProcessFolderAndNumbersRepeatedNames()
+        {
+            string root = Environment.GetEnvironmentVariable("SHAREPOINT_LOCAL_ROOT");
+            if (string.IsNullOrEmpty(root)) Environment.SetEnvironmentVariable("SHAREPOINT_LOCAL_ROOT", root = Path.Combine(Path.GetTempPath(), "sharepoint-local"));
+            string host = Guid.NewGuid().ToString("N") + ".sharepoint.test";
+            Directory.CreateDirectory(Path.Combine(root, host, "sites", "Consultas", "Documentos", "Consultas"));
+            try
+            {
+                var manager = new FenrelorSharePointManager("robot", "secret");
+                manager.ConnectToSharePointOnline($"https://{host}/sites/Consultas");
+                var documents = manager.GetCollection("Documentos");
+                string folder = "Consultas/12 ACME/0001", folderPath = folder + "/Anexos Recebidos";
+
+                // The walk stops at the deepest folder that exists, so UploadAttachments builds the rest.
+                Assert.Equal("Consultas", manager.GetFolder(documents, folderPath).Name);
+                var built = manager.BuildFolder(documents, folderPath);
+                Assert.Equal("/sites/Consultas/Documentos/" + folderPath, built.ServerRelativeUrl);
+
+                string content = Convert.ToBase64String(Encoding.UTF8.GetBytes("laudo"));
+                Assert.Equal("laudo.pdf", manager.UploadFile(built, "laudo.pdf", content).Name);
+                Assert.Equal("laudo (1).pdf", manager.UploadFile(built, "laudo.pdf", content).Name);
+                Assert.Null(manager.UploadFile(built, "x.eml", Path.Combine(root, "missing.eml")));
+                Assert.Equal("0001", manager.GetFolder(documents, folder).Name);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(root, host), true);
+            }
+        }
+    }
+}
