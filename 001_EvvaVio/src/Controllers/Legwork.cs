@@ -164,8 +164,9 @@ namespace EvvaVio.Controllers
                     break;
 
                 case "BetweenText":
-                    // Needs exactly two relations, taken as the start and end markers; otherwise
-                    // no candidates are produced.
+                case "BetweenTextVertical":
+                    // Needs exactly two relations, taken as the start and end markers (above and
+                    // below for BetweenTextVertical); otherwise no candidates are produced.
                     if (field.SearchRelations.Relations.Count == 2)
                     {
                         var initial = EvvaVio.Controllers.LegworkFilters.Title.Go(found, field.SearchRelations.Relations[0].Reference, true);
@@ -176,27 +177,11 @@ namespace EvvaVio.Controllers
                         foreach (string value in field.SearchOptions.SearchValues)
                         {
                             if (initial != null && final != null)
-                                options.Add(BetweenText.Search(page, initial.Position, final.Position, field.SearchOptions));
+                                options.Add(field.SearchOptions.SearchMode.Mode == "BetweenText"
+                                    ? BetweenText.Search(page, initial.Position, final.Position, field.SearchOptions)
+                                    : BetweenTextVertical.Search(page, initial.Position, final.Position, field.SearchOptions));
 
                             // Stops after the first pass that added a candidate.
-                            if (options.Count > 0)
-                                break;
-                        }
-                    }
-                    break;
-                case "BetweenTextVertical":
-                    // Words between the first relation's field (above) and the second's (below),
-                    // inside the field's own rectangle.
-                    if (field.SearchRelations.Relations.Count == 2)
-                    {
-                        var first = EvvaVio.Controllers.LegworkFilters.Title.Go(found, field.SearchRelations.Relations[0].Reference, true);
-                        var last = EvvaVio.Controllers.LegworkFilters.Title.Go(found, field.SearchRelations.Relations[1].Reference, true);
-                        limit = new Location(-1, -1, -1, -1);
-
-                        foreach (string value in field.SearchOptions.SearchValues)
-                        {
-                            if (first != null && last != null)
-                                options.Add(BetweenTextVertical.Search(page, first.Position, last.Position, field.SearchOptions));
                             if (options.Count > 0)
                                 break;
                         }
