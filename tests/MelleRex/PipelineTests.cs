@@ -71,7 +71,8 @@ namespace Tests.MelleRex
             Assert.Equal(new[] { "Meta", "Meta", "Meta", "SearchLog", "SearchLog" }, input.SearchElements.Select(e => e.GoTo));
             Assert.Equal("DataJuri", workflow.OutputConfigurations.Single().Title);
             Assert.Subset(new HashSet<string>(workflow.SyncConfigurations.Single().BlockElements.Select(b => b.Name)),
-                new HashSet<string> { "CreateActivity", "UpdateActivity", "UpdateActivityConsulta", "FinalizeActivity", "CreateCase", "CloseCase", "CreateLawsuit", "UpdateLawsuit" });
+                new HashSet<string> { "CreateActivity", "UpdateActivity", "UpdateActivityConsulta", "FinalizeActivity", "CreateCase", "CloseCase", "CreateLawsuit", "UpdateLawsuit",
+                    "CreateLawsuitPhase", "CreateLawsuitPhaseProgress", "CreateLawsuitDemand", "CreateLawsuitPhaseProgressLocal" });
             Assert.Equal("Publicacao", workflow.Blueprints.Single().Title);
         }
 

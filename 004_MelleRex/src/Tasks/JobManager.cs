@@ -190,6 +190,11 @@ namespace MelleRex.Tasks
                         });
                     });
                 }
+                // A phase's ParentLink is its lawsuit's link, so phases, their progress entries and
+                // the demands follow the lawsuits.
+                syncEach(new MelleRex.WebService.LawsuitPhase().LawsuitPhasesToSync(), TSynchronizer.Execute);
+                syncEach(new MelleRex.WebService.LawsuitPhaseProgress().LawsuitPhaseProgressToSync(), TSynchronizer.Execute);
+                syncEach(new MelleRex.WebService.LawsuitDemand().LawsuitDemandsToSync(), TSynchronizer.Execute);
             }
 
             if (sync == "Activities")
@@ -212,6 +217,18 @@ namespace MelleRex.Tasks
                     });
                 }
             }
+        }
+
+        private void syncEach<T>(List<T> items, System.Action<MelleRex.Models.Source.Origin, T> execute)
+        {
+            workflow.SyncConfigurations.ForEach(source => items.ForEach(item =>
+            {
+                execute(source, item);
+                while (TSynchronizer.Running)
+                {
+                    Thread.Sleep(2000);
+                }
+            }));
         }
 
         private bool tasksIsAlive()
