@@ -76,6 +76,8 @@ namespace Tests
                 back.Status = "DONE";
                 back.Save(t["d.ztd"]);
                 back = new Output.Document(t["d.ztd"]);
+                back.Save();
+                back = new Output.Document(t["d.ztd"]);
                 Assert.Equal("DONE", back.Status);
                 Assert.Equal(new[] { 1, 2 }, back.Pages.Select(p => p.Index));
                 var a = back.GetFieldsAtPage(0).Single();
@@ -92,7 +94,7 @@ namespace Tests
             using (var t = new BrireRexTemp())
             {
                 Assert.Empty(new Verified.Document(t["none.ztd"]).Pages);
-                var doc = new Verified.Document();
+                var doc = new Verified.Document { FileName = "f", Type = "T", Option = "O", Status = "ST" };
                 var page = new Verified.Page { Index = 1, Status = "S" };
                 page.SearchElements.Add(new Verified.Field("Nome", "SearchElements.Header.Nome", "STR", true, false, true, "Ana", 100, new Location(5, 6, 7, 8)));
                 doc.Pages.Add(page);
@@ -104,6 +106,7 @@ namespace Tests
                 Assert.Equal("Ana", field.Value);
                 Assert.Equal("5;6;7;8", field.Location);
                 Assert.Equal("S", back.Pages[0].Status);
+                Assert.Equal(new[] { "f", "T", "O", "ST" }, new[] { back.FileName, back.Type, back.Option, back.Status });
             }
         }
 

@@ -159,7 +159,11 @@ namespace Tests.EvvaVio
         [InlineData("Fields.Excluded", "123456")]
         [InlineData("Footer.Phone_2", "(81) 5555-6666")]
         [InlineData("Fields.Cells 1 Qty", "5")]
-        public void Search_modes_find_values(string field, string expected)
+        [InlineData("Fields.BlankBetween", "")]
+        [InlineData("Fields.BlankVertical", "")]
+        [InlineData("Fields.NoHeader", "", false)]
+        [InlineData("Fields.NoBound", "", false)]
+        public void Search_modes_find_values(string field, string expected, bool found = true)
         {
             var fields =
                 F("Fields.Code", "Barcode") +
@@ -181,12 +185,19 @@ namespace Tests.EvvaVio
                   extra: "<excluded-elements><element>SearchElements.Fields.Label</element></excluded-elements>") +
                 F("Fields.Item", "RegularExpression", new[] { "^Item$" }) +
                 F("Fields.Qty", "RegularExpression", new[] { "^Qty$" }) +
-                F("Fields.Cells", "Table", rel: R("TableHeader", "Fields.Item", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50), control: "TableOfContents");
+                F("Fields.Cells", "Table", rel: R("TableHeader", "Fields.Item", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50), control: "TableOfContents") +
+                // Nothing lies between these labels; the tables lack a header or their Above bound.
+                F("Fields.BlankBetween", "BetweenText", new[] { "any" }, rel: R("RightOf", "Fields.Label", "Right") + R("LeftOf", "Fields.Number", "Left")) +
+                F("Fields.BlankVertical", "BetweenTextVertical", new[] { "any" }, rect: "0;1000;0;-1", rel: R("Below", "Fields.Label", "Bottom") + R("Above", "Fields.Ship", "Top")) +
+                F("Fields.NoHeader", "Table", rel: R("TableHeader", "Fields.Missing", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50), control: "TableOfContents") +
+                F("Fields.NoBound", "Table", rel: R("TableHeader", "Fields.Item", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50) + R("Above", "Fields.Missing", "Top"), control: "TableOfContents");
             var footer = F("Footer.Phone", "RegularExpression", new[] { @"\(\d{2}\)\s\d{4}-\d{4}" }, control: "Repeating");
             var bp = Blueprint(Title, fields, footer);
             var page = new Analyzer().Apply(bp, Ocr(1, "<barcode type=\"QRCODE\" confidence=\"1\" location=\"10;60;60;10\">ABC-123</barcode>", Invoice).Pages[0]);
 
-            Assert.Equal(expected.Replace("{year}", DateTime.Now.Year.ToString()), Value(page, field));
+            var hit = page.SearchElements.Single(f => f.FullName == "SearchElements." + field);
+            Assert.Equal((expected.Replace("{year}", DateTime.Now.Year.ToString()), found), (hit.Value, hit.isFound));
+            if (expected == "") Assert.Equal(0, hit.Quality);
         }
 
         static readonly string[] Grid = { "11   12   13", "21   22   23", "31   32   33" };

@@ -312,6 +312,13 @@ namespace EvvaVio.Controllers
             else
             if (hypothesis.Count > 0)
             {
+                // A null first candidate is replaced so the validation below never sees a null
+                // hypothesis.
+                if (hypothesis[0] == null)
+                {
+                    hypothesis[0] = new Hypothesis("", new Location(0, 0, 0, 0), 0);
+                }
+
                 hypothesis.ForEach(hip => {
                     // A validation script turns quality into pass or fail, 100 or 0, before the
                     // best candidate is chosen.

@@ -15,12 +15,13 @@ namespace EvvaVio.Controllers.LegworkMethods
         public static List<Hypothesis> Search(SearchRelations relations, Page page, List<Field> found, Location limit)
         {
             List<SelreFen.Models.SearchRelationTypes.IRelation> headerRelations = relations.Relations.Where(ele => ele.Type == "TableHeader").ToList();
-            // Header fields are matched by full name and ordered left to right, so column order
-            // follows their horizontal position on the page.
-            List<Field> cflist = found.Where(x => headerRelations.Select(r => r.Reference).Contains(x.FullName)).ToList().OrderBy(element => element.Position.Left).ToList();
+            // Header fields that were found (have a position) are matched by full name and ordered
+            // left to right, so column order follows their horizontal position on the page.
+            List<Field> cflist = found.Where(x => x.Position != null && headerRelations.Select(r => r.Reference).Contains(x.FullName)).ToList().OrderBy(element => element.Position.Left).ToList();
             // Fewer matched headers than header relations means the table cannot be laid out, so
-            // no hypotheses are returned.
+            // no hypotheses are returned; so too when a bound field below was not found.
             if (cflist.Count() < headerRelations.Count()) return new List<Hypothesis>();
+            if (relations.Relations.Where(r => r.Type == "Above" || r.Type == "RightOf" || r.Type == "LeftOf").Any(r => found.Any(x => x.Position == null && r.Reference.Contains(x.FullName)))) return new List<Hypothesis>();
 
             // Rows start below the lowest header bottom; for example headers ending at 120 and 128
             // give a top of 128.
@@ -35,8 +36,8 @@ namespace EvvaVio.Controllers.LegworkMethods
                 {
                     if (relation.Boundary.Type.ToUpper() == "TOP")
                     {
-                        // Min and Max throw when no found field matches the reference, so the
-                        // referenced field must already be found.
+                        // Min and Max throw when no field in found matches the reference, so the
+                        // referenced field must be among those searched before this one.
                         bottom = found.Where(x => relation.Reference.Contains(x.FullName)).Select(i => i.Position.Top).Min();
                     }
                     else

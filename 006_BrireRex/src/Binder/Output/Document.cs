@@ -96,15 +96,7 @@ namespace BrireRex.Binder.Output {
 		/// Salva o documento no caminho de onde foi carregado
 		/// </summary>
 		public void Save(bool encripty = true, bool hide = true) {
-			// Builds a new root each time, so calling this on a loaded document adds a second root
-			// beside the old one.
-			this.AppendChild(this.CreateXmlDeclaration("1.0", "UTF-8", "yes"));
-			XmlElement root = this.CreateElement(MAINTAG);
-			this.pages.OrderBy(page => page.Index).ToList().ForEach(page => {
-				root.AppendChild(page.Export(this));
-			});
-			this.AppendChild(root);
-			this.Save(path, MAINTAG, encripty, hide);
+			this.Save(path, encripty, hide);
 		}
 		public Document Copy() {
 			// The copy loads the file at path again and is given cloned pages.

@@ -290,6 +290,11 @@ namespace BrireRex.Binder.Verified
 
             var root = this.GetElementsByTagName(MAINTAG).Item(0) ?? this.CreateElement(MAINTAG);
             root.RemoveAll();
+            // RemoveAll also clears the root's attributes; the four the loader reads are set again.
+            ((XmlElement)root).SetAttribute("FileName", fileName);
+            ((XmlElement)root).SetAttribute("Type", type);
+            ((XmlElement)root).SetAttribute("Option", option);
+            ((XmlElement)root).SetAttribute("Status", status);
 
             // The grouping key includes the page object itself, so only the same instance listed
             // twice collapses. Two different pages with equal Index are both written.
