@@ -8,6 +8,7 @@ using System.Xml;
 using BrireRex.Basic;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Graphics.Operations.TextShowing;
 using UglyToad.PdfPig.Writer;
 using Xunit;
 using Filters = ZenmeTia.Filtering.Filters;
@@ -98,7 +99,12 @@ namespace Tests.ZenmeTia
             var builder = new PdfDocumentBuilder();
             var font = builder.AddStandard14Font(Standard14Font.Helvetica);
             builder.AddPage(300, 200).AddText("Ola mundo bonito", 20, new PdfPoint(30, 150), font);
-            builder.AddPage(300, 200).AddText("Segunda pagina", 12, new PdfPoint(50, 40), font);
+            string line = "Segunda pagina com uma linha de palavras";
+            var second = builder.AddPage(300, 200);
+            second.AddText(line, 12, new PdfPoint(50, 40), font);
+            // The builder shows each word in a run of its own; this line is shown in one, as many producers write it.
+            second.CurrentStream.Operations.RemoveAll(o => o is ShowText);
+            second.CurrentStream.Operations.Insert(second.CurrentStream.Operations.Count - 1, new ShowText(line));
             byte[] png;
             using (var blue = Filled(40, 40, Color.Blue))
             using (var ms = new MemoryStream()) { blue.Save(ms, ImageFormat.Png); png = ms.ToArray(); }
@@ -111,7 +117,8 @@ namespace Tests.ZenmeTia
         [Fact]
         public void OpensPdfPagesThroughTextLayerRenderingAndImages()
         {
-            using (var image = new ZtImage(MakePdf()))
+            string path = MakePdf();
+            using (var image = new ZtImage(path))
             {
                 Assert.Equal(3, image.Pages);
                 var page = image.TextLayer;
@@ -130,7 +137,16 @@ namespace Tests.ZenmeTia
                 Assert.InRange(bitmap.Height, 833, 834);
                 Assert.True(Enumerable.Range(125, 600).Any(x => bitmap.GetPixel(x, 180).R < 100), "text is drawn");
 
-                Assert.Equal("Segunda pagina", image.Next().TextLayer.Text.Trim());
+                Assert.Equal("Segunda pagina com uma linha de palavras", image.Next().TextLayer.Text.Trim());
+                // On a line of several words each word's box lies on that word as the PDF places it.
+                words = image.TextLayer.Areas.Single().Paragraphes.Single().Lines.Single().Words;
+                using (var pdf = UglyToad.PdfPig.PdfDocument.Open(path))
+                {
+                    var placed = pdf.GetPage(2).GetWords().ToList();
+                    Assert.Equal(placed.Select(p => p.Text), words.Select(w => w.Text));
+                    for (int i = 0; i < words.Count; i++)
+                        Assert.InRange((words[i].Location.Left + words[i].Location.Right) / 2, placed[i].BoundingBox.Left, placed[i].BoundingBox.Right);
+                }
 
                 // A page without text gives its images, drawn as they are placed.
                 var scan = image.Next().Bitmap;
@@ -229,7 +245,15 @@ namespace Tests.ZenmeTia
                 case "Brightness": Assert.Equal(Color.FromArgb(110, 110, 110).ToArgb(), px(25, 20).ToArgb()); break;
                 case "Light": Assert.True(Luma(px(45, 20)) < Luma(light) && Luma(px(25, 20)) < Luma(dark)); break;
                 case "Contrast": Assert.True(Luma(px(25, 20)) < Luma(dark) && Luma(px(45, 20)) > Luma(light)); break;
-                case "Grayscale": var gray = px(8, 8); Assert.True(gray.R == gray.G && gray.G == gray.B && gray.R > 0 && gray.R < 100); break;
+                case "Grayscale":
+                    var gray = px(8, 8); Assert.True(gray.R == gray.G && gray.G == gray.B && gray.R > 0 && gray.R < 100);
+                    // Converting gives the format asked for at the same resolution, so Grayscale then BlackAndWhite, a
+                    // usual OCR chain, runs and gives black and white pixels.
+                    var eight = filter.SetPixelFormat(src, PixelFormat.Format8bppIndexed);
+                    Assert.Equal(PixelFormat.Format8bppIndexed, eight.PixelFormat); Assert.Equal(150, eight.VerticalResolution);
+                    res = IFilter.build("BlackAndWhite").Apply(res);
+                    Assert.Equal(0, Luma(px(25, 20))); Assert.Equal(255, Luma(px(45, 20)));
+                    break;
                 case "BlackAndWhite":
                 case "InterativeThreshold":
                 case "BradleyLocalThresholding":
@@ -250,8 +274,9 @@ namespace Tests.ZenmeTia
                 case "Rotate": Assert.Equal(new Size(40, 60), res.Size); Assert.Equal(red.ToArgb(), px(31, 8).ToArgb()); break;
                 case "RotateBicubic": Assert.True(res.Width > 60 && res.Height > 40); Assert.Equal(PixelFormat.Format8bppIndexed, res.PixelFormat); break;
                 case "Resolution": Assert.Equal(new Size(120, 80), res.Size); Assert.Equal(300, res.VerticalResolution); break;
-                case "Quality":
-                case "Compression": Assert.Equal(src.Size, res.Size); Assert.NotEqual(red.ToArgb(), px(5, 5).ToArgb()); break;
+                case "Quality": Assert.Equal(src.Size, res.Size); Assert.NotEqual(red.ToArgb(), px(5, 5).ToArgb()); break;
+                // Quality 5 on a 150 dpi page works out 100 dpi, two thirds of the size.
+                case "Compression": Assert.Equal(100, res.VerticalResolution); Assert.Equal(new Size(40, 26), res.Size); break;
                 case "CarneBrirevel": Assert.Equal(new Size(30, 8), res.Size); Assert.Equal(light.ToArgb(), px(10, 4).ToArgb()); break;
                 case "SuperResolution": Assert.Equal(dark.ToArgb(), px(25, 20).ToArgb()); break;
                 default:
@@ -304,6 +329,12 @@ namespace Tests.ZenmeTia
             Assert.Equal(Color.FromArgb(45, 45, 45).ToArgb(), crops[1].GetPixel(10, 10).ToArgb());
 
             Assert.Single(new Profile().Apply(Sample()));
+
+            // Regions cut the page the filters turned: a sideways 900x700 page stands up as 700x900.
+            var sideways = (Bitmap)TextPage().Clone();
+            sideways.RotateFlip(RotateFlipType.Rotate90FlipNone);
+            crops = new Profile(new List<IFilter> { IFilter.build("AutoRotate") }, profile.Regions).Apply(sideways);
+            Assert.Equal(new[] { new Size(350, 450), new Size(350, 450) }, crops.Select(c => c.Size));
         }
 
         [Theory]

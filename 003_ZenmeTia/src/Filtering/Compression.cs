@@ -28,7 +28,7 @@ namespace ZenmeTia.Filtering
 
             var res = new Resolution() { Intensity = resolution };
 
-            return bitmap;
+            return res.Apply(bitmap);
         }
     }
 }

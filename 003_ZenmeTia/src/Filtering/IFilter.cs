@@ -28,7 +28,21 @@ namespace ZenmeTia.Filtering
         /// </summary>
         public Bitmap SetPixelFormat(Bitmap img, PixelFormat format) 
         {
-            return img.Clone(new Rectangle(0, 0, img.Width, img.Height), format);
+            Bitmap copy = img.Clone(new Rectangle(0, 0, img.Width, img.Height), format);
+            if (copy.PixelFormat == format)
+                return copy;
+
+            // libgdiplus's Clone keeps the source format, so there the copy is made anew: 8bpp
+            // indexed as AForge's grayscale, other formats by drawing the image on a new bitmap.
+            // It takes img's resolution; bitmaps made anew there have none, which SetResolution refuses.
+            if (format == PixelFormat.Format8bppIndexed)
+                copy = AForge.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(img);
+            else
+                using (Graphics g = Graphics.FromImage(copy = new Bitmap(img.Width, img.Height, format)))
+                    g.DrawImage(img, 0, 0, img.Width, img.Height);
+            if (img.HorizontalResolution > 0)
+                copy.SetResolution(img.HorizontalResolution, img.VerticalResolution);
+            return copy;
         }
 
         /// <summary>

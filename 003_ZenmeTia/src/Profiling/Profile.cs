@@ -177,14 +177,13 @@ namespace ZenmeTia.Profiling
 
             Regions.ForEach(region =>
             {
-                // Region edges are scaled against the original bitmap's width and height, and the
-                // crop uses the original pixel format. A rectangle that reaches outside current
-                // makes Clone throw.
+                // Region edges are scaled against the filtered bitmap's width and height, and the
+                // crop uses the original pixel format.
                 bitmaps.Add(current.Clone(new Rectangle(
-                                (int)((region.Left / 100) * bitmap.Width),
-                                (int)((region.Top / 100) * bitmap.Height),
-                                (int)(((region.Right / 100) - (region.Left / 100)) * bitmap.Width),
-                                (int)(((region.Bottom / 100) - (region.Top / 100)) * bitmap.Height)),
+                                (int)((region.Left / 100) * current.Width),
+                                (int)((region.Top / 100) * current.Height),
+                                (int)(((region.Right / 100) - (region.Left / 100)) * current.Width),
+                                (int)(((region.Bottom / 100) - (region.Top / 100)) * current.Height)),
                           bitmap.PixelFormat));
             });
 

@@ -188,8 +188,8 @@ namespace ZenmeTia.Pdf.Text
             if (lastTop == lastBottom)
                 lastBottom++;
 
-            // Non-blank runs become words; leading blanks only advance X, and a blank after a run
-            // closes that word.
+            // Non-blank runs become words; every blank advances X by one character, and a blank
+            // after a run also closes that word.
             foreach (char c in texto)
             {
                 if (ShouldAdd(c.ToString()))
@@ -199,7 +199,7 @@ namespace ZenmeTia.Pdf.Text
                 else
                 {
                     results[chave].Add(new StringAndRect(lastChar, new Location(lastTop, (currentXfinal + lastChar.Length * singleWidth), lastBottom, currentXfinal)));
-                    currentXfinal += (singleWidth * lastChar.Length);
+                    currentXfinal += (singleWidth * (lastChar.Length + 1));
                     lastChar = string.Empty;
                 }
             }
