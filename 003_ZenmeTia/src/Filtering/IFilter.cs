@@ -31,6 +31,7 @@ namespace ZenmeTia.Filtering
             Bitmap copy = img.Clone(new Rectangle(0, 0, img.Width, img.Height), format);
             if (copy.PixelFormat == format)
                 return copy;
+            copy.Dispose();
 
             // libgdiplus's Clone keeps the source format, so there the copy is made anew: 8bpp
             // indexed as AForge's grayscale, other formats by drawing the image on a new bitmap.
@@ -38,8 +39,11 @@ namespace ZenmeTia.Filtering
             if (format == PixelFormat.Format8bppIndexed)
                 copy = AForge.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(img);
             else
-                using (Graphics g = Graphics.FromImage(copy = new Bitmap(img.Width, img.Height, format)))
+            {
+                copy = new Bitmap(img.Width, img.Height, format);
+                using (Graphics g = Graphics.FromImage(copy))
                     g.DrawImage(img, 0, 0, img.Width, img.Height);
+            }
             if (img.HorizontalResolution > 0)
                 copy.SetResolution(img.HorizontalResolution, img.VerticalResolution);
             return copy;
