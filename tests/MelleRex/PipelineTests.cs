@@ -106,9 +106,20 @@ namespace Tests.MelleRex
         {
             var matched = Ocr("a", "1234567-12.2024.8.26.0100", "31/01/2024", "DJE - NumeroPublicacao: 2 - TextoPublicacao: Fica intimado o autor.");
             var unmatched = Ocr("b", "texto qualquer");
+            // A second page numbered 1, the number the first one is given in the .ztd.
+            using (var ocr = new global::BrireRex.Binder.OCR.Document(unmatched.OCR))
+            {
+                ocr.Pages.Add(new global::BrireRex.Binder.OCR.Page("outra página") { Index = 1 });
+                ocr.Save(unmatched.OCR);
+            }
+            var broken = new File(Path.Combine(dir, "c.ocr"));
+            System.IO.File.WriteAllText(broken.FullPath, "cortado");
 
             new Extractor().Execute(matched, new List<SelreFen.Schematics> { Blueprint });
             new Extractor().Execute(unmatched, new List<SelreFen.Schematics>());
+            var extractor = new Extractor();
+            Assert.ThrowsAny<System.Xml.XmlException>(() => extractor.Execute(broken, new List<SelreFen.Schematics> { Blueprint }));
+            Assert.Equal((false, "ERROR"), (extractor.Running, broken.Status));
 
             var meta = new global::BrireRex.Binder.Output.Document(matched.META, false);
             Assert.Equal(new[] { "INTEGRATION", "Publicacao", "INTEGRATION" }, new[] { meta.Status, meta.Pages.Single().Type, matched.Status });
@@ -117,8 +128,8 @@ namespace Tests.MelleRex
                     ["Data da publicação"] = "31/01/2024",
                     ["SearchElements.Fields.Conteudo"] = "TextoPublicacao: Fica intimado o autor." },
                 meta.AllFields.ToDictionary(f => f.FullName, f => f.Value));
-            var unknown = new global::BrireRex.Binder.Output.Document(unmatched.META, false).Pages.Single();
-            Assert.Equal(("UNKWON", 1), (unknown.Type, unknown.Index));
+            var unknown = new global::BrireRex.Binder.Output.Document(unmatched.META, false).Pages;
+            Assert.Equal(new[] { ("UNKWON", 1), ("UNKWON", 2) }, unknown.Select(p => (p.Type, p.Index)));
         }
 
         [Fact]

@@ -39,54 +39,67 @@ namespace MelleRex.Tasks
         {
             running = true;
             int count = 1;
-            using (BrireRex.Binder.OCR.Document ocr = new BrireRex.Binder.OCR.Document(file.OCR))
-            using (BrireRex.Binder.Output.Document metadata = new BrireRex.Binder.Output.Document())
+            try
             {
-                int index = 1;
-
-                // Each OCR page gets exactly one output page: either the first blueprint match or
-                // an UNKWON placeholder.
-                ocr.Pages.ForEach(page =>
+                using (BrireRex.Binder.OCR.Document ocr = new BrireRex.Binder.OCR.Document(file.OCR))
+                using (BrireRex.Binder.Output.Document metadata = new BrireRex.Binder.Output.Document())
                 {
-                    // Blueprint order matters, because the first one that returns a page wins and
-                    // the loop stops.
-                    foreach (SelreFen.Schematics blueprint in blueprints)
-                    {
-                        BrireRex.Binder.Output.Page subitem = extractor.Apply(blueprint, page);
-                        if (subitem == null) continue;
+                    int index = 1;
 
-                        metadata.Pages.Add(subitem);
-                        break;
-                    }
-
-                    // Detects a page that no blueprint matched, by looking for an output page with
-                    // this page's index.
-                    if (metadata.Pages.Where(p => p.Index == page.Index).FirstOrDefault() == null)
+                    // Each OCR page gets exactly one output page: either the first blueprint match or
+                    // an UNKWON placeholder.
+                    ocr.Pages.ForEach(page =>
                     {
-                        BrireRex.Binder.Output.Page subitem = new BrireRex.Binder.Output.Page()
+                        // Blueprint order matters, because the first one that returns a page wins and
+                        // the loop stops.
+                        foreach (SelreFen.Schematics blueprint in blueprints)
                         {
-                            Index = page.Index,
-                            Type = "UNKWON"
-                        };
-                        
-                        metadata.Pages.Add(subitem);
-                    }
+                            BrireRex.Binder.Output.Page subitem = extractor.Apply(blueprint, page);
+                            if (subitem == null) continue;
 
-                    // Renumbers the page just added to a 1-based sequence, for example 1, 2, 3,
-                    // whatever Index the OCR page had.
-                    metadata.Pages.Last().Index = index;
-                    index++;
-                    count += metadata.Pages.Count();
-                });
+                            metadata.Pages.Add(subitem);
+                            break;
+                        }
 
-                // Both the metadata and the file are set to INTEGRATION, so the integration queue
-                // can pick the file up.
-                metadata.Status = "INTEGRATION";
-                metadata.Save(file.META);
+                        // Detects a page that no blueprint matched: it added no output page, so there
+                        // are fewer output pages than this page's number in the sequence.
+                        if (metadata.Pages.Count < index)
+                        {
+                            BrireRex.Binder.Output.Page subitem = new BrireRex.Binder.Output.Page()
+                            {
+                                Index = page.Index,
+                                Type = "UNKWON"
+                            };
+
+                            metadata.Pages.Add(subitem);
+                        }
+
+                        // Renumbers the page just added to a 1-based sequence, for example 1, 2, 3,
+                        // whatever Index the OCR page had.
+                        metadata.Pages.Last().Index = index;
+                        index++;
+                        count += metadata.Pages.Count();
+                    });
+
+                    // Both the metadata and the file are set to INTEGRATION, so the integration queue
+                    // can pick the file up.
+                    metadata.Status = "INTEGRATION";
+                    metadata.Save(file.META);
+                }
+
+                file.Status = "INTEGRATION";
             }
-            
-            file.Status = "INTEGRATION";
-            running = false;
+            catch (Exception)
+            {
+                // A file that cannot be read or written is marked ERROR, so it leaves the
+                // extraction queue instead of failing every later tick.
+                file.Status = "ERROR";
+                throw;
+            }
+            finally
+            {
+                running = false;
+            }
         }
     }
 }
