@@ -86,8 +86,8 @@ namespace MelleRex.WebService
                         }
                     }
 
-                    // The message is bound by the ID returned from sending. If sending failed,
-                    // that ID is an empty string.
+                    // The message is bound by the ID returned from sending. A failed send has
+                    // already thrown.
                     var itemid = id;
                     // Bind the sent item to an EmailMessage
                     var mimeMessage = EmailMessage.Bind(service, itemid);
@@ -97,7 +97,9 @@ namespace MelleRex.WebService
                     MimeContent mime = mimeMessage.MimeContent;
 
                     // Create a new file stream to facilitate downloading and save as EML file
-                    using (var entityStream = new FileStream(saveEmlDir + subject + ".eml", FileMode.Create))
+                    // Characters that a file name cannot hold, path separators among them, become
+                    // "_", so the file stays in saveEmlDir.
+                    using (var entityStream = new FileStream(saveEmlDir + string.Join("_", subject.Split(Path.GetInvalidFileNameChars())) + ".eml", FileMode.Create))
                     {
                         // Write the contents of the file
                         entityStream.Write(mime.Content, 0, mime.Content.Length);
@@ -110,7 +112,7 @@ namespace MelleRex.WebService
 
         /// <summary>
         /// The mailbox is reached with an app-only token for UserName, using impersonation and the
-        /// anchor mailbox header. Token failures are swallowed, and null is returned.
+        /// anchor mailbox header. A token failure is thrown to the caller.
         /// </summary>
         private async Task<ExchangeService> makeConnectionApiKey()
         {
@@ -134,6 +136,7 @@ namespace MelleRex.WebService
             }
             catch (Exception)
             {
+                throw;
             }
 
             return service;
@@ -166,9 +169,8 @@ namespace MelleRex.WebService
                 }
                 catch (Exception)
                 {
-                    // Any send failure yields an empty string instead of an exception. Callers
-                    // only see an empty ID.
-                    return "";
+                    // A send failure reaches the caller, so it is not taken for a sent message.
+                    throw;
                 }
 
 
