@@ -99,10 +99,10 @@ namespace MelleRex.Tasks
                     }
                     catch (Exception ex)
                     {
-                        // Rethrowing on a bare worker thread is not caught anywhere else in this
-                        // class. An exception here ends the process instead of reaching the
-                        // caller.
-                        throw ex;
+                        // Nothing catches an exception on this bare worker thread, so it is
+                        // reported here with its stack trace instead of ending the process; the
+                        // watcher below still closes the browser.
+                        Console.Error.WriteLine($"{GetType().Name}: {ex}");
                     }
                 });
 
@@ -178,7 +178,7 @@ namespace MelleRex.Tasks
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
+                        Console.Error.WriteLine($"{GetType().Name}: {ex}");
                     }
                 });
 
@@ -234,7 +234,7 @@ namespace MelleRex.Tasks
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
+                        Console.Error.WriteLine($"{GetType().Name}: {ex}");
                     }
                 });
 
@@ -290,7 +290,7 @@ namespace MelleRex.Tasks
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
+                        Console.Error.WriteLine($"{GetType().Name}: {ex}");
                     }
                 });
 
@@ -346,7 +346,7 @@ namespace MelleRex.Tasks
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
+                        Console.Error.WriteLine($"{GetType().Name}: {ex}");
                     }
                 });
 
@@ -430,7 +430,7 @@ namespace MelleRex.Tasks
                     }
                     catch (Exception ex)
                     {
-                        throw ex;
+                        Console.Error.WriteLine($"{GetType().Name}: {ex}");
                     }
                 });
 
