@@ -247,7 +247,7 @@ namespace MelleRex.Handlers
                     // steps see it.
                     dictionaryValues.Add(f.Key, DateTime.TryParse(f.Value, out DateTime date) ? Shift.formatDate(f.Value, "dd/MM/yyyy", "pt-BR") : f.Value);
                 });
-                dictionaryValues.Add("Adverse_name", lawsuit.Adverse.Name.ToString());
+                dictionaryValues.Add("Adverse_name", lawsuit.Adverse?.Name?.ToString() ?? "");
                 dictionaryValues.Add("Accountable", lawsuit.Accountable);
                 dictionaryValues.Add("Physical", lawsuit.Physical.ToString());
                 dictionaryValues.Add("Folder_number", lawsuit.FolderNumber);
@@ -256,7 +256,7 @@ namespace MelleRex.Handlers
                 dictionaryValues.Add("Client", lawsuit.Client);
                 dictionaryValues.Add("Field_of_law", lawsuit.FieldOfLaw);
                 dictionaryValues.Add("Subject", lawsuit.Subject);
-                if (lawsuit.Adverse.Juridical_person)
+                if (lawsuit.Adverse?.Juridical_person == true)
                 {
                     dictionaryValues.Add("Adverse_juridical_person", lawsuit.Adverse.Juridical_person.ToString());
                 }
@@ -312,7 +312,7 @@ namespace MelleRex.Handlers
                 dictionaryValues.Add("Client", lawsuit.Client);
                 dictionaryValues.Add("Field_of_law", lawsuit.FieldOfLaw);
                 dictionaryValues.Add("Subject", lawsuit.Subject);
-                if (lawsuit.Adverse.Juridical_person)
+                if (lawsuit.Adverse?.Juridical_person == true)
                 {
                     dictionaryValues.Add("Adverse_juridical_person", lawsuit.Adverse.Juridical_person.ToString());
                 }
@@ -759,8 +759,9 @@ namespace MelleRex.Handlers
                 }
 
                 // Builds a "Verificar" activity from scraped values. Missing required keys throw
-                // before the record is saved. Failures in createActivity are swallowed, and the
-                // file is marked INTEGRATED and moved to outputPath either way.
+                // before the record is saved. Only once createActivity succeeds is the file marked
+                // INTEGRATED and moved to outputPath; if it fails, the file is marked ERROR and its
+                // .ztd keeps INTEGRATION, so the activity is filed again on the next start.
                 Activity activity = new Activity();
                 activity.Date = dictionaryValues["ActivityDate"];
                 activity.DateFinal = dictionaryValues["ActivityDate"];
@@ -781,16 +782,14 @@ namespace MelleRex.Handlers
                 {
                     activity.createActivity();
 
-                }
-                catch (Exception)
-                {
-                }
-                finally
-                {
                     file.METAObject.Status = "INTEGRATED";
                     file.METAObject.Save(file.META);
                     file.Status = "INTEGRATED";
                     file.Move(outputPath);
+                }
+                catch (Exception)
+                {
+                    file.Status = "ERROR";
                 }
             });
             Main.Start();
@@ -1140,7 +1139,7 @@ namespace MelleRex.Handlers
                         }
                         catch (System.Exception)
                         {
-                             Environment.Exit(-1);
+                            throw;
                         }
                     }
 
@@ -1810,8 +1809,8 @@ namespace MelleRex.Handlers
 
         /// <summary>
         /// Returns only after LoadCompleted clears the wait flag. A URL that fails to parse writes
-        /// a line to C:\Temp\ActivitySYNC.txt and aborts the worker thread, which dereferences
-        /// Activity, so that field must already be set.
+        /// a line to C:\Temp\ActivitySYNC.txt, with empty activity values in a job that set no
+        /// Activity, and aborts the worker thread.
         /// </summary>
         private async Task<bool> navigate(Action action)
         {
@@ -1825,7 +1824,7 @@ namespace MelleRex.Handlers
                 }
                 catch (Exception)
                 {
-                    var log = string.Format("Id: {0} Type: {1} Url: {2} \n", Activity.Id, Activity.TypeId, Activity.DataJuri);
+                    var log = string.Format("Id: {0} Type: {1} Url: {2} \n", Activity?.Id, Activity?.TypeId, Activity?.DataJuri);
                     File.AppendAllText(@"C:\Temp\ActivitySYNC.txt", log);
                     main.Abort();
                 }
@@ -2417,7 +2416,7 @@ namespace MelleRex.Handlers
                    value = Regex.Replace(value, strings[0], strings[1]);
                });
             }
-            value.Substring(0, Math.Min(value.Length, action.MaxLength));
+            value.Substring(0, Math.Min(value.Length, Math.Max(action.MaxLength, 0)));
             // MaxLength of zero or less means no limit. A positive value truncates, for example 5
             // turns "Publicação" into "Publi".
             return action.MaxLength > 0 ? value.Substring(0, Math.Min(value.Length, action.MaxLength)) : value;
