@@ -112,6 +112,7 @@ namespace Tests.MelleRex
                 ocr.Pages.Add(new global::BrireRex.Binder.OCR.Page("outra página") { Index = 1 });
                 ocr.Save(unmatched.OCR);
             }
+            // An .ocr cut short.
             var broken = new File(Path.Combine(dir, "c.ocr"));
             System.IO.File.WriteAllText(broken.FullPath, "cortado");
 
