@@ -11,13 +11,15 @@ namespace Tests.MelleRex
     [Collection("SharePointLocalRoot")]
     public class SharePointTests
     {
-        [Fact]
-        public void UploadAttachmentsBuildsTheProcessFolderAndNumbersRepeatedNames()
+        [Theory]
+        [InlineData("Consultas")]
+        [InlineData("")]
+        public void UploadAttachmentsBuildsTheProcessFolderAndNumbersRepeatedNames(string existing)
         {
             string root = Environment.GetEnvironmentVariable("SHAREPOINT_LOCAL_ROOT");
             if (string.IsNullOrEmpty(root)) Environment.SetEnvironmentVariable("SHAREPOINT_LOCAL_ROOT", root = Path.Combine(Path.GetTempPath(), "sharepoint-local"));
             string host = Guid.NewGuid().ToString("N") + ".sharepoint.test";
-            Directory.CreateDirectory(Path.Combine(root, host, "sites", "Consultas", "Documentos", "Consultas"));
+            Directory.CreateDirectory(Path.Combine(root, host, "sites", "Consultas", "Documentos", existing));
             try
             {
                 var manager = new FenrelorSharePointManager("robot", "secret");
@@ -25,8 +27,9 @@ namespace Tests.MelleRex
                 var documents = manager.GetCollection("Documentos");
                 string folder = "Consultas/12 ACME/0001", folderPath = folder + "/Anexos Recebidos";
 
-                // The walk stops at the deepest folder that exists, so UploadAttachments builds the rest.
-                Assert.Equal("Consultas", manager.GetFolder(documents, folderPath).Name);
+                // The walk stops at the deepest folder that exists, or the list's root folder, so
+                // UploadAttachments builds the rest.
+                Assert.Equal(existing == "" ? "Documentos" : existing, manager.GetFolder(documents, folderPath).Name);
                 var built = manager.BuildFolder(documents, folderPath);
                 Assert.Equal("/sites/Consultas/Documentos/" + folderPath, built.ServerRelativeUrl);
 

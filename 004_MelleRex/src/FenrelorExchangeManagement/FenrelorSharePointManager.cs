@@ -86,7 +86,8 @@ namespace MelleRex.FenrelorExchangeManagement
         /// <summary>
         /// Each path segment is used as a regular expression against folder names. The walk stops
         /// at the first segment that matches nothing and returns the deepest folder found so far,
-        /// which is not necessarily the full path.
+        /// which is not necessarily the full path, or the list's root folder when even the first
+        /// segment matches nothing.
         /// </summary>
         public Folder GetFolder(List list, string folder)
         {
@@ -97,16 +98,19 @@ namespace MelleRex.FenrelorExchangeManagement
             {
                 if (parentFolder == null)
                 {
+                    context.Load(list.RootFolder);
                     context.Load(list.RootFolder.Folders);
                     context.ExecuteQuery();
 
                     // Only the first segment is matched by pattern alone; deeper segments also
-                    // match by name prefix. If nothing matches here, parentFolder stays null and
-                    // the load call below receives null.
+                    // match by name prefix. If nothing matches here, the walk ends at the list's
+                    // root folder.
                     parentFolder = list.RootFolder.Folders.Where(f =>
                     {
                         return Regex.IsMatch(f.Name, directory);
                     }).FirstOrDefault();
+                    if (parentFolder == null)
+                        return list.RootFolder;
                     LoadFolders(parentFolder);
                     continue;
                 }
@@ -140,8 +144,8 @@ namespace MelleRex.FenrelorExchangeManagement
         }
 
         /// <summary>
-        /// Missing folders are created along the path, and the deepest folder is returned. The
-        /// first segment is never created, so it must already exist at the list root.
+        /// Missing folders are created along the path, the first segment at the list root, and the
+        /// deepest folder is returned.
         /// </summary>
         public Folder BuildFolder(List list, string folder)
         {
@@ -165,6 +169,13 @@ namespace MelleRex.FenrelorExchangeManagement
                     {
                         return Regex.IsMatch(f.Name, directory);
                     }).FirstOrDefault();
+                    if (parentFolder == null)
+                    {
+                        // The first segment is created at the list root and then looked up again.
+                        CreateFolder(list.RootFolder, directory.Trim());
+                        i--;
+                        continue;
+                    }
                     LoadFolders(parentFolder);
                     continue;
                 }
