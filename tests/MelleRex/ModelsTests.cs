@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml;
+using mshtml;
 using Xunit;
 using global::MelleRex.Helpers;
 using Action = global::MelleRex.Models.Source.Action;
 using Element = global::MelleRex.Models.Search.Element;
 using Intimacao = global::MelleRex.Models.AASP.Intimacao;
 using Jornal = global::MelleRex.Models.AASP.Jornal;
+using Result = global::MelleRex.Models.Search.Result;
 using Search = global::MelleRex.Models.Logs.Search;
 
 namespace Tests.MelleRex
@@ -47,6 +50,21 @@ namespace Tests.MelleRex
             var action = new Action(Node("<Action Type='LOOP' Value='&lt;3' Wait='false'><Action Type='GOBACK'/><ResultTrue><Action Type='BLOCK' Value='Login'/></ResultTrue></Action>"));
             Assert.Equal(new object[] { "<3", -1, false, "GOBACK", "Login", 0 },
                 new object[] { action.Value, action.Index, action.Wait, action.InnerActions.Single().Type, action.ResultTrue.Single().Value, action.ResultFalse.Count });
+
+            // A step built in code and a saved tree write out, and the saved tree reads back whole.
+            action.InnerActions.Add(new Action { Type = "CLICK", Where = "a[id=salvar]" });
+            var reloaded = new Action(action.AppendTo(new XmlDocument()));
+            Assert.Equal(new[] { "GOBACK", "CLICK" }, reloaded.InnerActions.Select(a => a.Type));
+            Assert.Equal("Login", reloaded.ResultTrue.Single().Value);
+        }
+
+        [Fact]
+        public void ActionMovesNowByTheGivenNumberOfWeekdays()
+        {
+            DateTime today = DateTime.Today;
+            DateTime date = DateTime.ParseExact(new Action().ReplaceValue("{$_Now.10}", new Dictionary<string, string>()), "dd/MM/yyyy", null);
+            Assert.True(Shift.isDuringTheWeek(date));
+            Assert.Equal(10, Enumerable.Range(1, (date - today).Days).Count(d => Shift.isDuringTheWeek(today.AddDays(d))));
         }
 
         [Fact]
@@ -56,6 +74,63 @@ namespace Tests.MelleRex
             Assert.Equal(("123456/2024", "SearchLog", false), (element.Value, element.GoTo, element.IsHtml));
             element.Value = "9.9";
             Assert.Equal("99", element.Value);
+        }
+
+        [Fact]
+        public void SearchResultSavesItsElementsAndLoadsThemBack()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                var result = new Result();
+                result.Elements.Add(new Element(Node("<SearchElement Name='Processo' Where='NumeroUnicoProcesso' GoTo='SearchLog' RemoveChars='\\.;-' Replaces='^0+,;(\\d{4})$,/$1'>0001234-56.2024</SearchElement>")));
+                result.Save(path);
+                result.Save(path);
+                new Result(path).Save(path);
+                var element = new Result(path).Elements.Single();
+                Assert.Equal(("Processo", "NumeroUnicoProcesso", "SearchLog", "123456/2024"), (element.Name, element.Where, element.GoTo, element.Value));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        private class Dom : IHTMLElement
+        {
+            public readonly List<Dom> Kids = new List<Dom>();
+            public string Id;
+            public Dom(string tag, string id, string text, params Dom[] kids) { tagName = tag; Id = id; innerText = text; Kids.AddRange(kids); }
+            public IEnumerable<Dom> Tree() => new[] { this }.Concat(Kids.SelectMany(k => k.Tree()));
+            public string innerHTML { get; set; }
+            public string innerText { get; set; }
+            public string className { get; set; }
+            public string tagName { get; }
+            public dynamic document => null;
+            public dynamic all => new Doms(Tree().Skip(1));
+            public dynamic children => new Doms(Kids);
+            public dynamic getAttribute(string strAttributeName, int lFlags = 0) => strAttributeName == "id" ? Id : null;
+            public void setAttribute(string strAttributeName, object AttributeValue, int lFlags = 1) { }
+            public void click() { }
+        }
+
+        private class Doms : List<Dom>, IHTMLElementCollection
+        {
+            public Doms(IEnumerable<Dom> doms) : base(doms) { }
+            public dynamic tags(object tagName) => new Doms(this.Where(d => string.Equals(d.tagName, (string)tagName, StringComparison.OrdinalIgnoreCase)));
+            public dynamic item(object name, object index) => name is int i ? this[i] : this.FirstOrDefault(d => d.Id == (string)name);
+        }
+
+        [Theory]
+        [InlineData("div;1", "B")]
+        [InlineData("div[id=b]>p;1", "Outro")]
+        [InlineData("p[innertext=^Formulário\\b]", "Formulário de Cadastro")]
+        public void CQueryFindsTagsByIndexAndInnerText(string selector, string expected)
+        {
+            var body = new Dom("BODY", null, "", new Dom("DIV", "a", "A", new Dom("P", null, "Primeiro")),
+                new Dom("DIV", "b", "B", new Dom("P", null, "Formulário de Cadastro"), new Dom("P", null, "Outro")));
+            var found = CQuery.Find(selector, new List<IHTMLElementCollection> { new Doms(body.Tree()) });
+            Assert.Equal(expected, string.Join("|", found.Select(e => e.innerText)));
         }
 
         [Fact]
@@ -74,10 +149,11 @@ namespace Tests.MelleRex
             string summary = intimacao.GetParamAASP();
             Assert.StartsWith("DJE - Disponibilização - quarta-feira, 31 de janeiro de 2024 - NumeroArquivo: 1 - NumeroPublicacao: 2 - Titulo: Intimação", summary);
             Assert.EndsWith("TextoPublicacao: Fica intimado o autor. - Rodape: ", summary);
+            Assert.Equal(summary, intimacao.GetParamAASP());
         }
 
         [Fact]
-        public void SearchLogSavesOneLinePerResultAndReadsThemBack()
+        public async Task SearchLogSavesOneLinePerResultAndReadsThemBack()
         {
             string path = Path.GetTempFileName();
             try
@@ -87,6 +163,14 @@ namespace Tests.MelleRex
                 log.SearchResults.AddRange(new[] { "31/01/2024||AASP||a.ocr||1 2", "31/01/2024||AASP||b.ocr||3 4" });
                 log.Save();
                 Assert.Equal(log.SearchResults, new Search(path + ".txt").SearchResults);
+
+                // While the file stays locked, Save gives up with the IO error instead of retrying forever.
+                using (new FileStream(path + ".txt", FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    var save = Task.Run(() => log.Save());
+                    Assert.Same(save, await Task.WhenAny(save, Task.Delay(TimeSpan.FromSeconds(30))));
+                    await Assert.ThrowsAnyAsync<IOException>(() => save);
+                }
             }
             finally
             {
@@ -99,6 +183,7 @@ namespace Tests.MelleRex
         public void ShiftFormatsPtBrDatesAndCountsBusinessDays()
         {
             Assert.Equal("2024-01-31 14:05:00", Shift.formatDate("31/01/2024 14:05", "yyyy-MM-dd HH:mm:ss", "pt-BR"));
+            Assert.Equal("31/01/2024 14:05:00", Shift.formatDate("31/01/2024 14:05"));
             Assert.Equal(new[] { 2, 5 }, Shift.getDaysWithInterval(new DateTime(2024, 2, 2), 3).Select(d => d.Day));
             Assert.Equal(4, Shift.getDaysWithInterval(new DateTime(2024, 2, 2), 3, false).Count);
         }

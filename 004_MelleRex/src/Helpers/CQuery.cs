@@ -129,8 +129,9 @@ namespace MelleRex.Helpers
                             break;
                         default:
                             {
-                                // The token is "tag" or "tag;index", e.g. "DIV;2". Only parts is
-                                // upper-cased; the tag lookups below use the original text.
+                                // The token is "tag" or "tag;index", e.g. "DIV;2" for the DIV at
+                                // index 2. Only parts is upper-cased; the tag lookups below use the
+                                // original text.
                                 var parts = match.Value.ToUpper().Split(";".ToCharArray(), 2);
                                 if (elements.Count == 0)
                                 {
@@ -141,7 +142,7 @@ namespace MelleRex.Helpers
                                             elements.AddRange(getChildren(collection.tags(match.Value)));
                                         }
                                         else
-                                            elements.AddRange(getChildren(collection.item(int.Parse(parts[1]), Type.Missing)));
+                                            elements.AddRange(((List<IHTMLElement>)getChildren(collection.tags(match.Value.Split(';')[0]))).Skip(int.Parse(parts[1])).Take(1));
                                     }
                                 }
                                 else
@@ -155,9 +156,9 @@ namespace MelleRex.Helpers
                                         }
                                         else
                                         {
-                                            // Passes the tag and the index text to item() on the
-                                            // element's descendants.
-                                            elementsTemp.AddRange(getChildren((element.all as IHTMLElementCollection).item(match.Value, parts[1])));
+                                            // Keeps the descendant at that index among the
+                                            // element's descendants with that tag.
+                                            elementsTemp.AddRange(((List<IHTMLElement>)getChildren((element.all as IHTMLElementCollection).tags(match.Value.Split(';')[0]))).Skip(int.Parse(parts[1])).Take(1));
                                         }
                                     }
                                     elements = elementsTemp;
@@ -211,8 +212,8 @@ namespace MelleRex.Helpers
 
             // parts vai receber uma lista de cada PALAVRA do regex previamente passado
             var parts = value.Split('|').ToList();
-            // Non-word characters are stripped before escaping. So these replacements only matter
-            // for characters that \W keeps.
+            // Escapes such as \b and then non-word characters are stripped before escaping. So
+            // these replacements only matter for characters that \W keeps.
             var replaceList = new List<string> { "\\", "$", "^", "*", "(", ")", "+", "{", "}", "[", "]", "|", "?", "-", ".", "/" };
 
             //passamos por cada EXPRESSÃO contida no REGEX
@@ -220,7 +221,7 @@ namespace MelleRex.Helpers
             {
                 //removemos TODOS os caracteres não permitidos por ALFANUMERICO
 
-                var partTemp = Regex.Replace(part, @"\W", string.Empty);
+                var partTemp = Regex.Replace(part, @"\\\w|\W", string.Empty);
                 //E na EXPRESSÃO dizemos que seus caracteres para 'ALFANUMERICO' devem ser 'nada'
 
                 //efetuamos a substituição e geramos um array ciclico para substituição 

@@ -26,10 +26,10 @@ namespace MelleRex.Helpers
         }
 
         /// <summary>
-        /// The default format contains a doubled slash, so the output has two slashes between day
-        /// and month. The date string is parsed with the given culture.
+        /// The default format gives day, month, year and time, e.g. "31/01/2024 14:05:00". The date
+        /// string is parsed with the given culture.
         /// </summary>
-        internal static string formatDate(string date, string format = "dd//MM/yyyy HH:mm:ss", string culture = "pt-BR")
+        internal static string formatDate(string date, string format = "dd/MM/yyyy HH:mm:ss", string culture = "pt-BR")
         {
             return DateTime.Parse(date, new CultureInfo(culture)).ToString(format);
         }

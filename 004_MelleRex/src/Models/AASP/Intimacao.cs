@@ -72,15 +72,14 @@ namespace MelleRex.Models.AASP
             // An unparsable date leaves DateTime.MinValue, so the long pt-BR form of that date is
             // shown instead.
             DateTime.TryParse(Jornal.DataDisponibilizacao_Publicacao, out DateTime data);
-            // This overwrites the gazette's date, so a second call reparses the Portuguese text,
-            // which may fail to parse.
-            Jornal.DataDisponibilizacao_Publicacao = data.ToString("D", new System.Globalization.CultureInfo("pt-BR"));
+            // The long form is kept apart, so the gazette's own date stays as it was for the next call.
+            string dataTexto = data.ToString("D", new System.Globalization.CultureInfo("pt-BR"));
             // Line breaks become spaces and double spaces are halved once, keeping the summary on
             // one line.
             return string.Join(" - ",
                 Jornal.NomeJornal,
                 Jornal.TermoReferenciaData,
-                Jornal.DataDisponibilizacao_Publicacao,
+                dataTexto,
                 $"{nameof(NumeroArquivo)}: {NumeroArquivo}",
                  $"{nameof(NumeroPublicacao)}: {NumeroPublicacao}",
                 "Titulo: " + Titulo.Replace('\r', ' ').Replace('\n', ' ').Replace("  ", " "),

@@ -36,7 +36,7 @@ namespace MelleRex.Models.Logs
                 searchResults = File.ReadAllLines(this.path).ToList();
             }
         }
-        public void Save()
+        public void Save(int attempts = 10)
         {
             try
             {
@@ -53,10 +53,11 @@ namespace MelleRex.Models.Logs
             }
             catch (IOException)
             {
-                // On an IO error, such as a locked file, it retries every 200 ms with no limit, so
-                // a lasting error never returns.
+                // On an IO error, such as a locked file, it retries every 200 ms, and after ten
+                // attempts a lasting error is thrown to the caller.
+                if (attempts <= 1) throw;
                 Thread.Sleep(200);
-                this.Save();
+                this.Save(attempts - 1);
             }
             catch (Exception e)
             {

@@ -110,11 +110,13 @@ namespace MelleRex.Models.Search
         {
             XmlElement node = xDoc.CreateElement("Element");
             node.SetAttribute("Name", Name);
-            // Written as "Goto" and without Where or the cleaning lists, while the constructor
-            // reads "GoTo", so these values do not survive a save and reload.
-            node.SetAttribute("Goto", GoTo);
+            // Written with the attribute names and ';'-joined lists that the constructor reads.
+            node.SetAttribute("Where", Where);
+            node.SetAttribute("GoTo", GoTo);
             node.SetAttribute("Attribute", Attribute);
             node.SetAttribute("IsHtml", IsHtml.ToString());
+            if (RemoveChars.Count > 0) node.SetAttribute("RemoveChars", string.Join(";", RemoveChars));
+            if (Replaces.Count > 0) node.SetAttribute("Replaces", string.Join(";", Replaces));
             // The raw value is saved, not the cleaned one that Value returns.
             node.InnerText = value;
 

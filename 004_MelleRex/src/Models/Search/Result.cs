@@ -44,11 +44,12 @@ namespace MelleRex.Models.Search
             }
         }
         /// <summary>
-        /// Builds the declaration and root on each call, so calling it twice on one instance adds a
-        /// second root and the save throws.
+        /// Builds the declaration and root from Elements on each call, replacing what the document
+        /// held, so a loaded result or a second call saves the same way.
         /// </summary>
         public override void Save(string path)
         {
+            this.RemoveAll();
             this.AppendChild(this.CreateXmlDeclaration("1.0", "UTF-8", "yes"));
             root = this.CreateElement("SearchResult");
             Elements.ForEach(element =>

@@ -38,6 +38,9 @@ namespace MelleRex.Models.Source
         public Action()
         {
             Initialize = true;
+            InnerActions = new List<Action>();
+            ResultTrue = new List<Action>();
+            ResultFalse = new List<Action>();
         }
         public Action(XmlNode node)
         {
@@ -60,8 +63,10 @@ namespace MelleRex.Models.Source
                 // Wait defaults to true, so AppendTo writes the attribute only when it is false.
                 Wait = node.Attributes["Wait"] != null ? Boolean.Parse(node.Attributes["Wait"].Value) : true;
 
+                // Inner actions are direct "Action" children, or sit under "Loop" as AppendTo
+                // writes them.
                 InnerActions = new List<Action>();
-                foreach (XmlNode innerAction in node.SelectNodes("Action"))
+                foreach (XmlNode innerAction in node.SelectNodes("Action|Loop/Action"))
                 {
                     InnerActions.Add(new Action(innerAction));
                 }
@@ -99,8 +104,7 @@ namespace MelleRex.Models.Source
 
             if (InnerActions.Count > 0)
             {
-                // Inner actions are written under "Loop", but the constructor reads them as direct
-                // "Action" children, so a saved file does not load them back.
+                // Inner actions are written under "Loop", which the constructor reads back as well.
                 XmlElement eLoop = doc.CreateElement("Loop");
                 InnerActions.ForEach(innerAction =>
                 {
@@ -259,8 +263,8 @@ namespace MelleRex.Models.Source
             return MaxLength > 0 ? valueResult.Substring(0, Math.Min(valueResult.Length, MaxLength)) : valueResult;
         }
         /// <summary>
-        /// Steps one day at a time in the sign of day until Shift.isDuringTheWeek accepts the date.
-        /// The day passed in is never returned, and day = 0 would never end the loop.
+        /// Steps one day at a time in the sign of day, counting the dates Shift.isDuringTheWeek
+        /// accepts, until day weekdays are counted. The day passed in is returned only for day = 0.
         /// </summary>
         private DateTime getBusinessDay(DateTime dateTime, int day)
         {
@@ -268,9 +272,10 @@ namespace MelleRex.Models.Source
 
             do
             {
-                dtResp = dtResp.AddDays(day);
+                dtResp = dtResp.AddDays(Math.Sign(day));
+                if (Helpers.Shift.isDuringTheWeek(dtResp)) day -= Math.Sign(day);
             }
-            while (!Helpers.Shift.isDuringTheWeek(dtResp));
+            while (day != 0);
 
             return dtResp;
         }
