@@ -2,6 +2,7 @@ using System;
 
 namespace SelreFen.Models.SearchConstraintTypes
 {
+    [Serializable]
     internal class Last : ISearchAreaConstraints
     {
         public string Type
