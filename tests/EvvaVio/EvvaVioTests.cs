@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Security;
 using System.Text;
 using BrireRex.Basic;
@@ -90,7 +91,8 @@ namespace Tests.EvvaVio
         [Fact]
         public void Blueprint_loads_saves_and_reloads()
         {
-            var fields = F("Fields.Label", "RegularExpression", new[] { "Number:" }) +
+            var fields = F("Fields.Label", "RegularExpression", new[] { "Number:" })
+                             .Replace("<search-constraints/>", "<search-constraints><areas><area><type>Last</type><ranges/><regions>r</regions></area></areas></search-constraints>") +
                          F("Fields.Cells", "Table", rel: R("TableHeader", "Fields.Label", "Left", 40), near: Near("Points", "", "5", "7"), control: "TableOfContents",
                            extra: "<max-number-of-lines>3</max-number-of-lines><max-space-length>7</max-space-length><required-search-elements><element>SearchElements.Fields.Label</element></required-search-elements>");
             var bp = Blueprint(Title, fields);
@@ -109,6 +111,11 @@ namespace Tests.EvvaVio
             Assert.Equal(3, cells.SearchOptions.MaxNumberOfLines);
             Assert.Equal(7, cells.SearchOptions.MaxSpaceLength);
             Assert.Equal(new[] { "SearchElements.Fields.Label" }, cells.SearchOptions.RequiredSearchElements);
+            // Constraints holding a Last area serialize like the other constraint types.
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, again.SearchElements.Fields.Elements[0].SearchConstraints);
+            stream.Position = 0;
+            Assert.Equal("Last", ((SelreFen.Models.SearchConstraints)new BinaryFormatter().Deserialize(stream)).SearchAreas.Single().Type);
         }
 
         [Theory]
@@ -155,7 +162,7 @@ namespace Tests.EvvaVio
         [InlineData("Fields.Year", "{year}")]
         [InlineData("Fields.First", "123456")]
         [InlineData("Fields.Best", "123456")]
-        [InlineData("Fields.Merge", "Number: 123456")]
+        [InlineData("Fields.Merge", "Number: 123456", true, 100)]
         [InlineData("Fields.Excluded", "123456")]
         [InlineData("Footer.Phone_2", "(81) 5555-6666")]
         [InlineData("Fields.Cells 1 Qty", "5")]
@@ -163,7 +170,11 @@ namespace Tests.EvvaVio
         [InlineData("Fields.BlankVertical", "")]
         [InlineData("Fields.NoHeader", "", false)]
         [InlineData("Fields.NoBound", "", false)]
-        public void Search_modes_find_values(string field, string expected, bool found = true)
+        [InlineData("Fields.NoRows", "", false)]
+        [InlineData("Fields.Local", "3333-4444")]
+        [InlineData("Fields.SecondPhone", "(81) 5555-6666")]
+        [InlineData("Fields.NoFaxNote", "", false)]
+        public void Search_modes_find_values(string field, string expected, bool found = true, int quality = -1)
         {
             var fields =
                 F("Fields.Code", "Barcode") +
@@ -181,8 +192,16 @@ namespace Tests.EvvaVio
                 F("Fields.First", "FirstFound", new[] { "SearchElements.Fields.Missing", "SearchElements.Fields.Number" }) +
                 F("Fields.Best", "BestQuality", new[] { "SearchElements.Fields.Missing", "SearchElements.Fields.Number" }) +
                 F("Fields.Merge", "MergeFields", new[] { "SearchElements.Fields.Label", "SearchElements.Fields.Number" }) +
+                // A later field among the excluded elements has nothing to remove yet.
                 F("Fields.Excluded", "MergeFields", new[] { "SearchElements.Fields.Label", "SearchElements.Fields.Number" },
-                  extra: "<excluded-elements><element>SearchElements.Fields.Label</element></excluded-elements>") +
+                  extra: "<excluded-elements><element>SearchElements.Fields.Label</element><element>SearchElements.Fields.Item</element></excluded-elements>") +
+                // The excluded text "(81)" is removed as it reads, not as a pattern.
+                F("Fields.Area", "RegularExpression", new[] { @"^\(81\)$" }) +
+                F("Fields.Local", "RegularExpression", new[] { @"\(\d{2}\)\s\d{4}-\d{4}" },
+                  extra: "<excluded-elements><element>SearchElements.Fields.Area</element></excluded-elements>") +
+                // Fields see the footer's results: its relations and prerequisites.
+                F("Fields.SecondPhone", "RegularExpression", new[] { @"\(\d{2}\)\s\d{4}-\d{4}" }, rel: R("Below", "Footer.Phone_1", "Bottom")) +
+                F("Fields.NoFaxNote", "ConstantValue", new[] { "BRL" }, extra: "<required-search-elements><element>SearchElements.Footer.Fax</element></required-search-elements>") +
                 F("Fields.Item", "RegularExpression", new[] { "^Item$" }) +
                 F("Fields.Qty", "RegularExpression", new[] { "^Qty$" }) +
                 F("Fields.Cells", "Table", rel: R("TableHeader", "Fields.Item", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50), control: "TableOfContents") +
@@ -190,14 +209,19 @@ namespace Tests.EvvaVio
                 F("Fields.BlankBetween", "BetweenText", new[] { "any" }, rel: R("RightOf", "Fields.Label", "Right") + R("LeftOf", "Fields.Number", "Left")) +
                 F("Fields.BlankVertical", "BetweenTextVertical", new[] { "any" }, rect: "0;1000;0;-1", rel: R("Below", "Fields.Label", "Bottom") + R("Above", "Fields.Ship", "Top")) +
                 F("Fields.NoHeader", "Table", rel: R("TableHeader", "Fields.Missing", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50), control: "TableOfContents") +
-                F("Fields.NoBound", "Table", rel: R("TableHeader", "Fields.Item", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50) + R("Above", "Fields.Missing", "Top"), control: "TableOfContents");
-            var footer = F("Footer.Phone", "RegularExpression", new[] { @"\(\d{2}\)\s\d{4}-\d{4}" }, control: "Repeating");
+                F("Fields.NoBound", "Table", rel: R("TableHeader", "Fields.Item", "Left", 50) + R("TableHeader", "Fields.Qty", "Left", 50) + R("Above", "Fields.Missing", "Top"), control: "TableOfContents") +
+                // These headers sit on the last line, so no rows lie below them.
+                F("Fields.Ink", "RegularExpression", new[] { "^Ink$" }) +
+                F("Fields.Five", "RegularExpression", new[] { "^5$" }) +
+                F("Fields.NoRows", "Table", rel: R("TableHeader", "Fields.Ink", "Left", 50) + R("TableHeader", "Fields.Five", "Left", 50), control: "TableOfContents");
+            var footer = F("Footer.Phone", "RegularExpression", new[] { @"\(\d{2}\)\s\d{4}-\d{4}" }, control: "Repeating") +
+                         F("Footer.Fax", "RegularExpression", new[] { "^FAX$" }, control: "Repeating");
             var bp = Blueprint(Title, fields, footer);
             var page = new Analyzer().Apply(bp, Ocr(1, "<barcode type=\"QRCODE\" confidence=\"1\" location=\"10;60;60;10\">ABC-123</barcode>", Invoice).Pages[0]);
 
             var hit = page.SearchElements.Single(f => f.FullName == "SearchElements." + field);
             Assert.Equal((expected.Replace("{year}", DateTime.Now.Year.ToString()), found), (hit.Value, hit.isFound));
-            if (expected == "") Assert.Equal(0, hit.Quality);
+            if (expected == "" || quality >= 0) Assert.Equal(Math.Max(quality, 0), hit.Quality);
         }
 
         static readonly string[] Grid = { "11   12   13", "21   22   23", "31   32   33" };
@@ -212,12 +236,15 @@ namespace Tests.EvvaVio
         [InlineData("", "", "XCoordinate", "13")]
         [InlineData("", "", "YCoordinate", "31")]
         [InlineData("", "", "Points", "33")]
-        public void Relations_and_nearest_pick_the_cell(string relation, string boundary, string nearest, string expected)
+        [InlineData("LeftOf", "Left", "", "21", "23")]
+        [InlineData("RightOf", "Right", "", "23", "21")]
+        public void Relations_and_nearest_pick_the_cell(string relation, string boundary, string nearest, string expected, string second = "")
         {
+            // A second reference of the same relation narrows the area to the nearer one.
             var target = relation != ""
-                ? F("Fields.Cell", "RegularExpression", new[] { @"^\d\d$" }, rel: R(relation, "Fields.Ref", boundary), near: Near("Element", "SearchElements.Fields.Ref"))
+                ? F("Fields.Cell", "RegularExpression", new[] { @"^\d\d$" }, rel: R(relation, "Fields.Ref", boundary) + (second != "" ? R(relation, "Fields.Ref2", boundary) : ""), near: Near("Element", "SearchElements.Fields.Ref"))
                 : F("Fields.Cell", "RegularExpression", new[] { @"^\d\d$" }, near: Near(nearest, "", "115", "115"));
-            var bp = Blueprint("", F("Fields.Ref", "RegularExpression", new[] { "^22$" }) + target);
+            var bp = Blueprint("", F("Fields.Ref", "RegularExpression", new[] { "^22$" }) + F("Fields.Ref2", "RegularExpression", new[] { $"^{second}$" }) + target);
             var page = new Analyzer().Apply(bp, Ocr(1, "", Grid).Pages[0]);
             Assert.Equal(expected, Value(page, "Fields.Cell"));
         }
@@ -234,9 +261,12 @@ namespace Tests.EvvaVio
             Environment.SetEnvironmentVariable("TEMP", dir);
             try
             {
-                var bp = Blueprint("", F("Fields.Checked", "ConstantValue", new[] { "BRL" }, script: script));
+                // Each repeated footer field is validated, not only the last.
+                var bp = Blueprint("", F("Fields.Checked", "ConstantValue", new[] { "BRL" }, script: script),
+                                   F("Footer.Phone", "RegularExpression", new[] { @"\(\d{2}\)\s\d{4}-\d{4}" }, control: "Repeating", script: script));
                 var page = new Analyzer().Apply(bp, Ocr(1, "", Invoice).Pages[0]);
-                Assert.Equal(quality, page.SearchElements.Single().Quality);
+                Assert.Equal(3, page.SearchElements.Count);
+                Assert.All(page.SearchElements, f => Assert.Equal(quality, f.Quality));
                 Assert.Empty(Directory.GetFiles(dir, "*.vbs"));
             }
             finally

@@ -90,7 +90,7 @@ namespace EvvaVio.Controllers
             // Footer fields are searched before ordinary fields, so fields may refer to footer
             // values already in the found list.
             found = Search(schematics.SearchElements.Footer.Elements, page);
-            found.AddRange(Search(schematics.SearchElements.Fields.Elements, page));
+            found = Search(schematics.SearchElements.Fields.Elements, page, found);
 
             try
             {
@@ -105,12 +105,12 @@ namespace EvvaVio.Controllers
             return chunk;
         }
         /// <summary>
-        /// Fields are searched in template order, and each one sees only the results of the fields
-        /// before it.
+        /// Fields are searched in template order, and each one sees only the results passed in
+        /// and those of the fields before it; the returned list holds both.
         /// </summary>
-        List<Field> Search(List<SelreFen.Models.Field> searchable, Page page)
+        List<Field> Search(List<SelreFen.Models.Field> searchable, Page page, List<Field> result = null)
         {
-            var result = new List<Field>();
+            result = result ?? new List<Field>();
 
             foreach (var fieldable in searchable)
             {
@@ -228,9 +228,12 @@ namespace EvvaVio.Controllers
             {
                 field.SearchOptions.ExcludedElements.ForEach(element =>
                 {
+                    // An element not searched yet, or with no text, has nothing to remove; the
+                    // text is matched literally.
                     var key = found.Find(block => block.FullName == element);
-                    options.Where(x => Regex.IsMatch(x.Value, key.Value)).ToList()
-                            .ForEach(o => { o.Value = Regex.Replace(o.Value, key.Value, string.Empty).Trim(); });
+                    if (string.IsNullOrEmpty(key?.Value)) return;
+                    options.Where(x => Regex.IsMatch(x.Value, Regex.Escape(key.Value))).ToList()
+                            .ForEach(o => { o.Value = Regex.Replace(o.Value, Regex.Escape(key.Value), string.Empty).Trim(); });
                 });
             }
             return options;
@@ -337,9 +340,8 @@ namespace EvvaVio.Controllers
 
             if (fields.Count() > 0)
             {
-                // The script also runs on the last field added, even when it is empty or not
-                // found.
-                fields.Last().Quality = (intent.ValidationScript != string.Empty) ? (CallScript.ExecuteValidationVBScript(intent.ValidationScript, fields.Last().Value) ? 100 : 0) : fields.Last().Quality;
+                // The script also runs on every field added, even when it is empty or not found.
+                fields.ForEach(f => f.Quality = (intent.ValidationScript != string.Empty) ? (CallScript.ExecuteValidationVBScript(intent.ValidationScript, f.Value) ? 100 : 0) : f.Quality);
             }
 
 

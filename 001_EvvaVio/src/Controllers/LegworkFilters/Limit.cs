@@ -76,20 +76,19 @@ namespace EvvaVio.Controllers.LegworkFilters
                     }
 
                     break;
-                // "LeftOf" keeps the largest right edge rather than the smallest, so this side
-                // widens as more references apply.
+                // "LeftOf" keeps the smallest right edge, so the right side only moves left.
                 case "LeftOf":
                     switch (relation.Boundary.Type)
                     {
                         case "Right":
                             if ((current_limit.Right == -1) ||
-                                (current_limit.Right <
+                                (current_limit.Right >
                                  field.Position.Right + field.Position.Width / 100 * relation.Offset))
                                 current_limit.Right = field.Position.Right + field.Position.Width / 100 * relation.Offset;
                             break;
                         case "Left":
                             if ((current_limit.Right == -1) ||
-                                (current_limit.Right <
+                                (current_limit.Right >
                                  field.Position.Left + field.Position.Width / 100 * relation.Offset))
                                 current_limit.Right = field.Position.Left + field.Position.Width / 100 * relation.Offset;
                             break;
@@ -100,16 +99,16 @@ namespace EvvaVio.Controllers.LegworkFilters
                     switch (relation.Boundary.Type)
                     {
                         case "Right":
-                            // "RightOf" keeps the smallest left edge, so this side also widens as
-                            // more references apply.
+                            // "RightOf" keeps the largest left edge, so the left side only moves
+                            // right.
                             if ((current_limit.Left == -1) ||
-                                (current_limit.Left >
+                                (current_limit.Left <
                                  field.Position.Right + field.Position.Width / 100 * relation.Offset))
                                 current_limit.Left = field.Position.Right + field.Position.Width / 100 * relation.Offset;
                             break;
                         case "Left":
                             if ((current_limit.Left == -1) ||
-                                (current_limit.Left >
+                                (current_limit.Left <
                                  field.Position.Left + field.Position.Width / 100 * relation.Offset))
                                 current_limit.Left = field.Position.Left + field.Position.Width / 100 * relation.Offset;
                             break;

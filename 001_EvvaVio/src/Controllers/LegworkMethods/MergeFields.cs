@@ -26,8 +26,8 @@ namespace EvvaVio.Controllers.LegworkMethods
                     // a field with an empty value adds nothing.
                     hypothesis.Value += $" {field.Value}";
                     hypothesis.Value = hypothesis.Value.Trim();
-                    // Quality starts at 0, so this sum stays 0 for any number of fields.
-                    hypothesis.Quality += (hypothesis.Quality * 100 / TotalQuality);
+                    // A running mean, so the merged quality is the average of the field qualities.
+                    hypothesis.Quality += (field.Quality - hypothesis.Quality) / TotalQuality++;
                 }
                 result.Add(hypothesis);
 

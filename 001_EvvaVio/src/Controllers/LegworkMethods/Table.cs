@@ -122,7 +122,8 @@ namespace EvvaVio.Controllers.LegworkMethods
             });
 
             // The bounds are recomputed from the kept lines, so columns span the actual text
-            // width; empty lines throw here.
+            // width; with no lines there are no rows, so no hypotheses are returned.
+            if (lines.Count == 0) return new List<Hypothesis>();
             left = lines.Select(l => l.Location.Left).Min();
             right = lines.Select(l => l.Location.Right).Max();
             double width = right - left;
