@@ -95,7 +95,7 @@ namespace EvvaVio.Controllers
                 // as found results.
                 fields = Search(schematics.SearchElements.Footer.Elements, page);
 
-                fields.AddRange(Search(schematics.SearchElements.Fields.Elements, page));
+                fields = Search(schematics.SearchElements.Fields.Elements, page, fields);
                 try
                 {
                     foreach (Output.Field field in fields)
@@ -116,11 +116,12 @@ namespace EvvaVio.Controllers
 
         /// <summary>
         /// Fields are searched in template order. Each search sees the results found so far, so
-        /// relations and merge modes can only refer to earlier fields.
+        /// relations and merge modes can only refer to earlier fields or to the results passed
+        /// in; the returned list holds both.
         /// </summary>
-        private List<Output.Field> Search(List<Field> searchable, OCR.Page page)
+        private List<Output.Field> Search(List<Field> searchable, OCR.Page page, List<Output.Field> result = null)
         {
-            List<Output.Field> result = new List<Output.Field>();
+            result = result ?? new List<Output.Field>();
 
             foreach (Field field in searchable)
             {
@@ -212,14 +213,15 @@ namespace EvvaVio.Controllers
                     break;
             }
 
-            // Every excluded element must already be found. An unmatched name leaves exclude null
-            // and throws. Its value is used as a regex and removed from each matching candidate.
+            // An excluded element not searched yet, or with no text, is skipped. Its value is
+            // matched literally and removed from each matching candidate.
             if (field.SearchOptions.ExcludedElements.Count() > 0 && options.Count() > 0)
             {
                 field.SearchOptions.ExcludedElements.ForEach(element =>
                 {
                     Output.Field exclude = found.Find(block => block.FullName == element);
-                    options.Where(x => Regex.IsMatch(x.Value, exclude.Value)).ToList().ForEach(o => o.Value = Regex.Replace(o.Value, exclude.Value, string.Empty).Trim());
+                    if (string.IsNullOrEmpty(exclude?.Value)) return;
+                    options.Where(x => Regex.IsMatch(x.Value, Regex.Escape(exclude.Value))).ToList().ForEach(o => o.Value = Regex.Replace(o.Value, Regex.Escape(exclude.Value), string.Empty).Trim());
                 }
                     );
             }
@@ -231,14 +233,13 @@ namespace EvvaVio.Controllers
         {
             List<Output.Field> fields = new List<Output.Field>();
 
-            // A repeating element yields one numbered field per hypothesis, starting at index 1,
-            // so the first hypothesis is never emitted.
+            // A repeating element yields one field per hypothesis, numbered from 1.
             if (intent.SearchControl.Type.Rule == new SearchControlTypes.RepeatingElement().Rule && hypothesis.Count > 0)
             {
-                for (int i = 1; i < hypothesis.Count; i++)
+                for (int i = 0; i < hypothesis.Count; i++)
                 {
-                    string name = string.Format("{0} {1}", intent.Name, i);
-                    string fullName = string.Format("{0} {1}", intent.FullName, i);
+                    string name = string.Format("{0} {1}", intent.Name, i + 1);
+                    string fullName = string.Format("{0} {1}", intent.FullName, i + 1);
                     fields.Add(new Output.Field(name, fullName, intent.SearchOptions.ContentType.Type, intent.Export, intent.Verification, true, hypothesis[i].Value, hypothesis[i].Quality, hypothesis[i].Location));
                 }
             }
@@ -276,9 +277,9 @@ namespace EvvaVio.Controllers
             }
 
             if (fields.Count() > 0){
-                // The last field is validated again. On the single-candidate path the script
-                // therefore runs twice for the same value.
-                fields.Last().Quality = intent.ValidationScript != string.Empty ? CallScript.ExecuteValidationVBScript(intent.ValidationScript, fields.Last().Value) ? 100 : 0 : fields.Last().Quality;
+                // Every field is validated, so on the single-candidate path the script runs twice
+                // for the same value.
+                fields.ForEach(f => f.Quality = intent.ValidationScript != string.Empty ? CallScript.ExecuteValidationVBScript(intent.ValidationScript, f.Value) ? 100 : 0 : f.Quality);
             }
 
             return fields;

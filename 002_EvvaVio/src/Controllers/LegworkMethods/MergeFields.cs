@@ -28,7 +28,8 @@ namespace EvvaVio.Controllers.LegworkMethods
                     // Trimming after each append keeps an empty first value from leaving a leading
                     // space.
                     hypothesis.Value = hypothesis.Value.Trim();
-                    hypothesis.Quality = hypothesis.Quality + ((hypothesis.Quality * 100) / count);
+                    // A running mean, so the merged quality is the average of the field qualities.
+                    hypothesis.Quality = hypothesis.Quality + ((field.Quality - hypothesis.Quality) / count++);
                 }
                 // An empty field list still yields one candidate with an empty value.
                 hypotheses.Add(hypothesis);

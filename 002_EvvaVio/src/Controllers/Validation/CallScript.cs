@@ -17,10 +17,10 @@ namespace EvvaVio.Controllers.Validation
             // millisecond share one name.
             string vbsFile = $"{Environment.GetEnvironmentVariable("TEMP")}\\{(timeStamp.GetHashCode()).ToString() + ".vbs"}";
 
-            if (File.Exists(script))
+            if (!File.Exists(script))
             {
                 File.WriteAllText(vbsFile, script);
-                script = $"{Environment.GetEnvironmentVariable("TEMP")}\\{script}";
+                script = vbsFile;
             }
 
             // Double quotes are stripped from the value so it stays one quoted argument. A null
@@ -38,9 +38,10 @@ namespace EvvaVio.Controllers.Validation
             try
             {
                 process.Start();
-                // Reading standard output to the end lets the process finish before ExitCode is
-                // read.
+                // Standard output is read to the end, then the process is waited for before
+                // ExitCode is read.
                 process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
 
                 if (File.Exists(vbsFile)) File.Delete(vbsFile);
 
