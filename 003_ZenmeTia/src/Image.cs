@@ -249,12 +249,12 @@ namespace ZenmeTia
                 }
 
                 // Saving to JPEG and decoding again gives an image that does not depend on
-                // newImage, which is disposed when the block ends.
+                // newImage, which is disposed when the block ends. The stream stays open, as
+                // GDI+ reads the image from it for as long as the image lives.
                 MemoryStream ms = new MemoryStream();
                 newImage.Save(ms, ImageFormat.Jpeg);
 
                 img = System.Drawing.Image.FromStream(ms);
-                ms.Close();
             }
 
             return img;

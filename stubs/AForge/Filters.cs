@@ -325,11 +325,12 @@ namespace AForge.Imaging.Filters
         }
     }
 
-    /// <summary>Turns the image counter-clockwise by the angle (degrees) onto a canvas grown to hold it all.</summary>
+    /// <summary>Turns the image counter-clockwise by the angle (degrees) onto a canvas grown to hold it all, or of the same size with KeepSize.</summary>
     public abstract class BaseRotateFilter
     {
         public double Angle { get; }
         public Color FillColor { get; set; } = Color.Black;
+        public bool KeepSize { get; set; }
         protected BaseRotateFilter(double angle) { Angle = angle; }
 
         /// <summary>Value of channel c at the real source position (x, y), or -1 when it lies outside.</summary>
@@ -347,8 +348,8 @@ namespace AForge.Imaging.Filters
             int bpp = Pixels.BytesPerPixel(image.PixelFormat);
             double rad = Angle * System.Math.PI / 180, cos = System.Math.Cos(rad), sin = System.Math.Sin(rad);
             int w = image.Width, h = image.Height;
-            int nw = (int)System.Math.Round(System.Math.Abs(w * cos) + System.Math.Abs(h * sin));
-            int nh = (int)System.Math.Round(System.Math.Abs(w * sin) + System.Math.Abs(h * cos));
+            int nw = KeepSize ? w : (int)System.Math.Round(System.Math.Abs(w * cos) + System.Math.Abs(h * sin));
+            int nh = KeepSize ? h : (int)System.Math.Round(System.Math.Abs(w * sin) + System.Math.Abs(h * cos));
             var result = bpp == 1 ? Pixels.NewGray(nw, nh) : new Bitmap(nw, nh, image.PixelFormat);
             var fill = bpp == 1 ? new[] { (FillColor.R + FillColor.G + FillColor.B) / 3 }
                                 : new int[] { FillColor.B, FillColor.G, FillColor.R, 255 };

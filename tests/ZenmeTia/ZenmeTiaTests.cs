@@ -93,7 +93,10 @@ namespace Tests.ZenmeTia
             }
         }
 
-        /// <summary>Two text pages and a page holding only an image (a blue square away from the page's corner).</summary>
+        /// <summary>
+        /// Two text pages, a page holding only an image (a blue square away from the page's corner) and a page
+        /// of two lines, the first short and indented.
+        /// </summary>
         private string MakePdf()
         {
             var builder = new PdfDocumentBuilder();
@@ -109,8 +112,37 @@ namespace Tests.ZenmeTia
             using (var blue = Filled(40, 40, Color.Blue))
             using (var ms = new MemoryStream()) { blue.Save(ms, ImageFormat.Png); png = ms.ToArray(); }
             builder.AddPage(300, 200).AddPng(png, new PdfRectangle(100, 50, 140, 90));
+            var fourth = builder.AddPage(300, 200);
+            fourth.AddText("Titulo", 12, new PdfPoint(100, 150), font);
+            fourth.AddText("Uma linha bem mais longa que o titulo", 12, new PdfPoint(30, 120), font);
             string path = Path.Combine(dir, "doc.pdf");
             File.WriteAllBytes(path, builder.Build());
+            return path;
+        }
+
+        /// <summary>A page holding only an 8x8 blue image stored without any filter, written by hand.</summary>
+        private string MakeRawImagePdf()
+        {
+            var objects = new[] {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 200] /Resources << /XObject << /Im1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /XObject /Subtype /Image /Width 8 /Height 8 /ColorSpace /DeviceRGB /BitsPerComponent 8 /Length 192 >>\nstream\n"
+                    + string.Concat(Enumerable.Repeat("\0\0\u00ff", 64)) + "\nendstream",
+                "<< /Length 31 >>\nstream\nq 40 0 0 40 100 50 cm /Im1 Do Q\nendstream" };
+            var pdf = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 6\n0000000000 65535 f \n");
+            offsets.ForEach(o => pdf.Append(o.ToString("D10")).Append(" 00000 n \n"));
+            pdf.Append("trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            string path = Path.Combine(dir, "raw.pdf");
+            File.WriteAllBytes(path, System.Text.Encoding.GetEncoding(28591).GetBytes(pdf.ToString()));
             return path;
         }
 
@@ -120,7 +152,7 @@ namespace Tests.ZenmeTia
             string path = MakePdf();
             using (var image = new ZtImage(path))
             {
-                Assert.Equal(3, image.Pages);
+                Assert.Equal(4, image.Pages);
                 var page = image.TextLayer;
                 Assert.Equal("Ola mundo bonito", page.Text.Trim());
                 var words = page.Areas.Single().Paragraphes.Single().Lines.Single().Words;
@@ -152,7 +184,29 @@ namespace Tests.ZenmeTia
                 var scan = image.Next().Bitmap;
                 Assert.Equal(Color.Blue.ToArgb(), scan.GetPixel(scan.Width / 2, scan.Height / 2).ToArgb());
                 Assert.Equal(string.Empty, image.TextLayer.Text.Trim());
+
+                // A paragraph's box holds all its lines: the top of the first, the left, right and bottom of the second.
+                var paragraph = image.Next().TextLayer.Areas.Single().Paragraphes.Single();
+                Assert.Equal(2, paragraph.Lines.Count);
+                Assert.Equal(new[] { paragraph.Lines.Min(l => l.Location.Top), paragraph.Lines.Max(l => l.Location.Right),
+                    paragraph.Lines.Max(l => l.Location.Bottom), paragraph.Lines.Min(l => l.Location.Left) },
+                    new[] { paragraph.Location.Top, paragraph.Location.Right, paragraph.Location.Bottom, paragraph.Location.Left });
             }
+
+            // An image stored without any filter is drawn as well.
+            using (var image = new ZtImage(MakeRawImagePdf()))
+            {
+                var scan = image.Bitmap;
+                Assert.Equal(Color.Blue.ToArgb(), scan.GetPixel(scan.Width / 2, scan.Height / 2).ToArgb());
+            }
+
+            // A PDF whose every page has text gives an empty TIFF stream.
+            var builder = new PdfDocumentBuilder();
+            builder.AddPage(300, 200).AddText("Somente texto", 12, new PdfPoint(30, 150), builder.AddStandard14Font(Standard14Font.Helvetica));
+            string text = Path.Combine(dir, "text.pdf");
+            File.WriteAllBytes(text, builder.Build());
+            using (var importer = new global::ZenmeTia.Handlers.PdfImporter(text))
+                Assert.Equal(0, importer.ImageStream.Length);
         }
 
         /// <summary>A 60x40 bitmap: dark gray left half with a red square, light gray right half, one white speck.</summary>
@@ -220,17 +274,28 @@ namespace Tests.ZenmeTia
 
             if (name.StartsWith("Deskewing"))
             {
-                // A thick line tilted by 5 degrees comes out level.
-                var page = Filled(400, 300, Color.White);
-                using (var gr = Graphics.FromImage(page))
+                // Thick lines tilted by 5 degrees come out level, in colour and as the 8bpp a threshold gives.
+                var tilted = Filled(400, 300, Color.White);
+                using (var gr = Graphics.FromImage(tilted))
                 {
                     gr.TranslateTransform(200, 150);
                     gr.RotateTransform(-5);
                     for (int i = -3; i <= 3; i++) gr.FillRectangle(Brushes.Black, -150, i * 30, 300, 6);
                 }
-                var level = filter.Apply(page);
-                int c = level.Width / 2;
-                Assert.InRange(DarkCentre(level, c - 120, c - 100) - DarkCentre(level, c + 100, c + 120), -2.5, 2.5);
+                foreach (var page in new[] { tilted, filter.SetPixelFormat(tilted, PixelFormat.Format8bppIndexed) })
+                {
+                    var format = page.PixelFormat;
+                    var level = filter.Apply(page);
+                    int c = level.Width / 2;
+                    Assert.InRange(DarkCentre(level, c - 120, c - 100) - DarkCentre(level, c + 100, c + 120), -2.5, 2.5);
+                    if (name != "Deskewing") continue;
+                    // Deskewing keeps the page's size and format, and the content its scale: the middle line stays 300 long.
+                    Assert.Equal(new Size(400, 300), level.Size);
+                    Assert.Equal(format, level.PixelFormat);
+                    var xs = (from x in Enumerable.Range(0, 400) from y in Enumerable.Range(140, 26)
+                              where Luma(level.GetPixel(x, y)) < 100 select x).ToList();
+                    Assert.InRange(xs.Max() - xs.Min(), 296, 304);
+                }
                 return;
             }
 
@@ -335,6 +400,18 @@ namespace Tests.ZenmeTia
             sideways.RotateFlip(RotateFlipType.Rotate90FlipNone);
             crops = new Profile(new List<IFilter> { IFilter.build("AutoRotate") }, profile.Regions).Apply(sideways);
             Assert.Equal(new[] { new Size(350, 450), new Size(350, 450) }, crops.Select(c => c.Size));
+
+            // The filtered page is released once its crops are cut.
+            var kept = new Kept();
+            Assert.Equal(2, new Profile(new List<IFilter> { kept }, profile.Regions).Apply(Sample()).Count);
+            Assert.Throws<ArgumentException>(() => kept.Last.Width);
+        }
+
+        /// <summary>A filter that keeps the bitmap it hands on.</summary>
+        private class Kept : IFilter
+        {
+            public Bitmap Last;
+            public override Bitmap Apply(Bitmap bitmap) { return Last = bitmap; }
         }
 
         [Theory]

@@ -18,9 +18,10 @@ namespace ZenmeTia.Filtering
             gray.UnlockBits(bitmapData);
 
             // Rotating by the negative skew angle straightens the text; the exposed corners are
-            // filled white.
+            // filled white, and the page keeps its size, so it is drawn back unscaled.
             RotateBilinear rotateBilinear = new RotateBilinear(-angle);
             rotateBilinear.FillColor = Color.White;
+            rotateBilinear.KeepSize = true;
 
             // Copied to a 24bpp canvas first because rotation is done on that format here.
             Bitmap img = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format24bppRgb);
@@ -34,7 +35,9 @@ namespace ZenmeTia.Filtering
             img = rotateBilinear.Apply(img);
 
             // The straightened image is drawn back over the caller's bitmap, so its size and
-            // format are kept.
+            // format are kept; an 8bpp grayscale bitmap takes no drawing, so it gets a grayscale copy.
+            if (bitmap.PixelFormat == PixelFormat.Format8bppIndexed)
+                return AForge.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(img);
             using (Graphics g = Graphics.FromImage(bitmap))
             {
                 g.DrawImage(img, new Rectangle(0, 0, bitmap.Width, bitmap.Height));

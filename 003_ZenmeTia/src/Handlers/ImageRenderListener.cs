@@ -73,6 +73,11 @@ namespace ZenmeTia.Handlers
                     // filter is added, and only the file extension varies.
                     Images.Add(images.Count, new ImageData(i, new Rectangle((int)rectangle.X, (int)rectangle.Y, (int)rectangle.Width, (int)rectangle.Height)));
                 }
+                else
+                {
+                    // An image stored without any filter is added as well, as it was decoded above.
+                    Images.Add(images.Count, new ImageData(img, new Rectangle((int)rectangle.X, (int)rectangle.Y, (int)rectangle.Width, (int)rectangle.Height)));
+                }
             }
             catch
             {

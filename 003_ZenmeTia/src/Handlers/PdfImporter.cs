@@ -79,7 +79,17 @@ namespace ZenmeTia.Handlers
                         }
                     }
                 }
-                originalImage.Save("D:\\Teste.tiff", ImageFormat.Tiff);
+                // A flush after the last page completes the TIFF in the stream; with no such page
+                // the stream stays empty.
+                if (originalImage != null)
+                {
+                    using (EncoderParameters flush = new EncoderParameters(1))
+                    {
+                        flush.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.Flush);
+                        originalImage.SaveAdd(flush);
+                    }
+                    originalImage.Dispose();
+                }
                 return stream;
             }
         }

@@ -187,8 +187,10 @@ namespace ZenmeTia.Profiling
                           bitmap.PixelFormat));
             });
 
-            // With no regions, the whole filtered bitmap is the only item returned.
+            // With no regions, the whole filtered bitmap is the only item returned; else only its
+            // crops are, and it is released.
             if (bitmaps.Count == 0) bitmaps.Add(current);
+            else current.Dispose();
 
             return bitmaps;
         }

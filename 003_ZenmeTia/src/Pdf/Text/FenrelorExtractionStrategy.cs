@@ -112,7 +112,7 @@ namespace ZenmeTia.Pdf.Text
                 List<Paragraph> paragraphs = new List<Paragraph>();
 
                 if (lines.Count > 0)
-                    paragraphs.Add(new Paragraph(1, new Location(lines.First().Location.Top, lines.Last().Location.Right, lines.First().Location.Bottom, lines.First().Location.Left), lines.OrderBy(l => l.Index).ToList()));
+                    paragraphs.Add(new Paragraph(1, new Location(lines.Min(l => l.Location.Top), lines.Max(l => l.Location.Right), lines.Max(l => l.Location.Bottom), lines.Min(l => l.Location.Left)), lines.OrderBy(l => l.Index).ToList()));
 
                 List<Area> areas = new List<Area>();
 
