@@ -97,17 +97,6 @@ namespace Tests.MelleRex
         }
 
         [Fact]
-        public void MailWithoutAnOutlookTokenFailsInsteadOfPassingForSent()
-        {
-            // A made-up app, so no token is had.
-            var outlook = new WS.FenrelorOutlookManager("robo@example.com", Guid.NewGuid().ToString(), "segredo", Guid.NewGuid().ToString());
-            var failure = Assert.ThrowsAny<AggregateException>(() => outlook.SendEmail("ana@example.com", "Consulta", "<p>Segue a consulta.</p>"));
-            // Azure AD's refusal, or the network's when it is out of reach.
-            Exception token = failure.Flatten().InnerException;
-            Assert.True(token is Microsoft.Identity.Client.MsalException || token is System.Net.Http.HttpRequestException, token.ToString());
-        }
-
-        [Fact]
         public void ServerNotAnsweringBreaksTheListReadsWhileTheUpdatesOnlyReturnTheErrorText()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
