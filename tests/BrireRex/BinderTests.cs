@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml;
 using BrireRex.Basic;
 using Xunit;
@@ -37,6 +38,16 @@ namespace Tests
                 Assert.Equal(88, word.Quality);
                 Assert.Equal(new Location(20, 190, 40, 60), word.Location);
                 Assert.Null(back.PageAt(1));
+
+                // Save() writes back to the file the document was loaded from; a failed save throws.
+                back.PageAt(0).Index = 7;
+                back.Save(false, false);
+                Assert.Equal(7, new OCR.Document(t["a.ocr"]).PageAt(0).Index);
+                Assert.ThrowsAny<System.Exception>(() => doc.Save(Path.Combine(t.Dir, "none", "b.ocr")));
+                // A missing file fails at once instead of being waited for.
+                var missing = Task.Run(() => new OCR.Document(t["none.ocr"]));
+                Assert.True(((System.IAsyncResult)missing).AsyncWaitHandle.WaitOne(5000));
+                Assert.IsType<FileNotFoundException>(missing.Exception.InnerException);
             }
         }
 
@@ -47,13 +58,16 @@ namespace Tests
             {
                 // As 004's Browser does: a text page in a new document, saved as .ocr and read back unencrypted.
                 var doc = new OCR.Document();
-                doc.Pages.Add(new OCR.Page(string.Join(System.Environment.NewLine, "ab cd", "", "ef")));
+                doc.Pages.Add(new OCR.Page(string.Join(System.Environment.NewLine, "ab cd", "", "   ", "ef")));
                 doc.Save(t["p.ocr"]);
                 var page = new OCR.Document(t["p.ocr"], false).Pages.Single();
                 var lines = page.Areas.Single().Paragraphes.Single().Lines;
                 Assert.Equal(new[] { "ab cd", "ef" }, lines.Select(l => l.Text));
                 Assert.Equal(new Location(0, 5, 0, 3), lines[0].Words[1].Location);
                 Assert.Equal(1, lines[1].Index);
+                // All adds the single words to a copy; the cached candidates stay as they were.
+                Assert.Equal(new[] { "ab cd", "cd", "ab" }, lines[0].All().Select(w => w.Text));
+                Assert.Equal(new[] { "ab cd", "cd" }, lines[0].Alternative().Select(w => w.Text));
             }
         }
 

@@ -44,7 +44,11 @@ namespace BrireRex.Util {
                 }
             }
             catch(Exception e) {
-                if(e is IOException) {
+                // A missing file or folder is not waited for; only a file that cannot be read yet is.
+                if(e is FileNotFoundException || e is DirectoryNotFoundException) {
+                    throw;
+                }
+                else if(e is IOException) {
                     Thread.Sleep(300);
                     Load(filename, content, check, encrypted);
                 }

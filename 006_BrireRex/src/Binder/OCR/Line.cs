@@ -126,7 +126,8 @@ namespace BrireRex.Binder.OCR
         }
         public List<Word> All(bool strict = false)
         {
-            List<Word> alternatives = Alternative(strict);
+            // A copy, so the words added below do not reach the cached candidates.
+            List<Word> alternatives = Alternative(strict).ToList();
             if (alternatives == null)
                 alternatives = new List<Word>();
             foreach (Word word in words)

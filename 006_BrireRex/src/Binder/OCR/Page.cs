@@ -117,7 +117,8 @@ namespace BrireRex.Binder.OCR
                         left = left + word.Length + 1;
                     }
                 });
-                // A line of only spaces has no words, and Max then throws on the empty sequence.
+                // A line of only spaces has no words and is dropped like an empty line.
+                if (words.Count == 0) return;
                 lines.Add(new Line(indexLine, new Location(indexLine, (int)words.Max(w => w.Location.Right), indexLine, (int)words.Min(w => w.Location.Left)), words));
                 indexLine++;
             });

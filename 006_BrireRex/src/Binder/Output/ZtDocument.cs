@@ -789,7 +789,7 @@ namespace BrireRex.Binder.OCR
 
         public Document(string xmlPath, bool encrypted = true)
         {
-          
+            this.path = xmlPath;
             this.Load(xmlPath, Document.MAINTAG, encrypted, encrypted);
 
             pages = new List<Page>();
@@ -802,8 +802,8 @@ namespace BrireRex.Binder.OCR
 
         public void Save(string path, bool encripty = true, bool hide = true)
         {
-            // Failures during save are only written to the console and never rethrown, so a caller
-            // cannot tell that the file was not written.
+            // Failures during save are written to the console and rethrown, so a caller can tell
+            // that the file was not written.
             try { 
             try
             {
@@ -830,6 +830,7 @@ namespace BrireRex.Binder.OCR
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
         public void Save(bool encripty = true, bool hide = true)
