@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BrireRex.Environment;
 using BrireRex.Importers;
 using BrireRex.Util;
@@ -53,11 +55,27 @@ namespace Tests
                 Assert.Equal("doc_123", Naming.GeneratePath("{Nome do arquivo}_{Processo}", Path.Combine(t.Dir, "doc.pdf"), fields));
                 Assert.Equal("Bia-" + DateTime.Now.ToString("yyyy"), Naming.GeneratePath("({Cpf}|{Nome})-{Ano}", "", fields));
                 Assert.Equal("fixo", Naming.GeneratePath("fixo"));
+                // The current date makes one name, not folders; an option pair without fields stays as written.
+                Assert.Equal(DateTime.Now.ToString("dd_MM_yyyy"), Naming.GeneratePath("{Data atual}"));
+                Assert.Equal("({Cpf}|{Nome})-x", Naming.GeneratePath("({Cpf}|{Nome})-x"));
 
                 File.WriteAllText(t["Bia.pdf"], "");
                 Assert.Equal("Bia.pdf", Naming.GenerateFileName("{Nome}", "", t.Dir, ".pdf", Fields(("Nome", "Bia", 1))));
                 Assert.Equal("Bia (1).pdf", Naming.GenerateFileName("{Nome}", "", t.Dir, ".pdf", Fields(("Nome", "Bia", 1)), false));
             }
+        }
+
+        [Theory]
+        [InlineData("R$ 1.234,56", "pt-BR", "1.234,56")]
+        [InlineData("$1,234.56", "en-US", "1,234.56")]
+        [InlineData("1234", null, "1.234,00")]
+        public void CurrencyTakesTheLastMarkAsDecimal(string value, string culture, string expected)
+        {
+            // The machine's own culture must not change how the amount is read.
+            var old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try { Assert.Equal(expected, StringFormat.ApplyCurrency(value, culture)); }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
         }
 
         [Theory]

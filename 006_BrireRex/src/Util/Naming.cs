@@ -57,7 +57,7 @@ namespace BrireRex.Util {
                 case "{Nome do arquivo}":
                     return inputFileFullPath != "" ? Path.GetFileNameWithoutExtension(inputFileFullPath) : option;
                 case "{Data atual}":
-                    return DateTime.Now.ToString("dd/MM/yyyy");
+                    return MakeValidFileName(DateTime.Now.ToString("dd/MM/yyyy"));
                 case "{Dia}":
                     return DateTime.Now.ToString("dd");
                 case "{Mês}":
@@ -65,7 +65,7 @@ namespace BrireRex.Util {
                 case "{Ano}":
                     return DateTime.Now.ToString("yyyy");
                 case "{Hora atual}":
-                    return DateTime.Now.ToString("HH:mm:ss");
+                    return MakeValidFileName(DateTime.Now.ToString("HH:mm:ss"));
                 case "{Horas}":
                     return DateTime.Now.ToString("HH");
                 case "{Minutos}":
@@ -86,7 +86,7 @@ namespace BrireRex.Util {
             if (split.Length > 1) {
                 foreach (string expected in split) {
 
-                    replaced = fields
+                    replaced = fields?
                         .Cast<Field>()
                         .Where(field => "{" + field.Name + "}" == expected && field.Value.Trim() != string.Empty)
                         .OrderByDescending(field => field.Quality)

@@ -65,16 +65,17 @@ namespace BrireRex.Util {
 
             if (value.Length == 0) return value;
            
-            //select the last occurrence of a past special char
+            //select the last occurrence of a past special char, or the end of a value of digits only
             MatchCollection matches  = Regex.Matches(value, @"[^a-zA-Z0-9_\s]");
-            string lastOccurr = matches[matches.Count - 1].Value;
+            int lastOccurr = matches.Count > 0 ? matches[matches.Count - 1].Index : value.Length;
 
-            int decimalIndex = value.LastIndexOf(lastOccurr) + 1 - matches.Count;
+            //the decimal mark goes after the digits before it, whatever symbols or spaces come first
+            int decimalIndex = Regex.Replace(value.Substring(0, lastOccurr), @"[\D]", string.Empty).Length;
 
-            //remove all special chars of input value
-            value = Regex.Replace(value, @"[\W]", string.Empty);
+            //remove all chars but digits of input value
+            value = Regex.Replace(value, @"[\D]", string.Empty);
            
-            decimal a = decimal.Parse(value.Insert(decimalIndex, ","));
+            decimal a = decimal.Parse(value.Insert(decimalIndex, ","), new CultureInfo("pt-BR"));
 
             return string.Format(new CultureInfo(cultureOut), "{0:N2}", a);
         }
