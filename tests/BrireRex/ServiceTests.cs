@@ -96,7 +96,7 @@ namespace Tests
             string root = EnvOr("SHAREPOINT_LOCAL_ROOT", Path.Combine(Path.GetTempPath(), "sharepoint-local"));
             string host = Guid.NewGuid().ToString("N") + ".sharepoint.test";
             string site = Path.Combine(root, host, "sites", "zion");
-            Directory.CreateDirectory(Path.Combine(site, "Documentos", "Consultas"));
+            Directory.CreateDirectory(Path.Combine(site, "Documentos", "Consultas", "Cliente 5", "0123"));
             Directory.CreateDirectory(Path.Combine(site, "Outros"));
             try
             {
@@ -107,6 +107,7 @@ namespace Tests
                     Assert.Equal(new[] { "Documentos", "Outros" }, sp.GetCollections().Select(c => c.Title));
                     var docs = sp.GetCollection("Documentos");
 
+                    // "123" is its own folder beside "0123".
                     var folder = sp.BuildFolder(docs, "Consultas/Cliente 5./123");
                     Assert.Equal("/sites/zion/Documentos/Consultas/Cliente 5/123", folder.ServerRelativeUrl);
                     Assert.True(Directory.Exists(Path.Combine(site, "Documentos", "Consultas", "Cliente 5", "123")));
@@ -121,6 +122,9 @@ namespace Tests
                     Assert.Equal("hello", File.ReadAllText(sp.DownloadFile(found, "relat.txt", t.Dir)));
                     Assert.Equal("second", File.ReadAllText(Path.Combine(site, "Documentos", "Consultas", "Cliente 5", "123", "relat (1).txt")));
                     Assert.Equal(string.Empty, sp.DownloadFile(found, "none.txt", t.Dir));
+                    // A first segment missing from the list root is created too; until then it is not found.
+                    Assert.Null(sp.GetFolder(docs, "Novos/Ana Lima"));
+                    Assert.Equal("/sites/zion/Documentos/Novos/Ana Lima", sp.BuildFolder(docs, "Novos/Ana Lima").ServerRelativeUrl);
                     Assert.ThrowsAny<Exception>(() => sp.ConnectToSharePointOnline($"https://{host}/sites/none"));
                 }
             }

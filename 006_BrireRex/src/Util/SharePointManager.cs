@@ -87,15 +87,18 @@ namespace BrireRex.Util {
                     context.Load(list.RootFolder.Folders);
                     context.ExecuteQuery();
 
-                    cwd = list.RootFolder.Folders.Where(f => Regex.IsMatch(f.Name, path)).FirstOrDefault();
+                    cwd = list.RootFolder.Folders.Where(f => f.Name == path).FirstOrDefault();
+
+                    if (cwd == null) break;
 
                     LoadFolders(cwd);
                 } else {
 
                     Folder folder_ = null;
-                    cwd.Folders.ToList().ForEach(f => { if (Regex.IsMatch(f.Name, path)) folder_ = f; });
+                    cwd.Folders.ToList().ForEach(f => { if (f.Name == path) folder_ = f; });
 
-                    Folder nextPath = cwd.Folders.Where(f => Regex.IsMatch(f.Name, path) || f.Name.StartsWith(path)).FirstOrDefault();
+                    // Names are compared as written, not as patterns; the folder of that exact name comes first.
+                    Folder nextPath = cwd.Folders.Where(f => f.Name == path || f.Name.StartsWith(path)).OrderBy(f => f.Name != path).FirstOrDefault();
 
                     if (nextPath != null) {
                         cwd = nextPath;
@@ -124,12 +127,19 @@ namespace BrireRex.Util {
                     context.Load(list.RootFolder.Folders);
                     context.ExecuteQuery();
 
-                    cwd = list.RootFolder.Folders.Where(f => Regex.IsMatch(f.Name, path)).FirstOrDefault();
+                    cwd = list.RootFolder.Folders.Where(f => f.Name == path).FirstOrDefault();
+
+                    // A first folder missing from the list root is created, and the same segment is tried again.
+                    if (cwd == null) {
+                        CreateFolder(list.RootFolder, path);
+                        level--;
+                        continue;
+                    }
 
                     LoadFolders(cwd);
                 } else {
 
-                    Folder nextPath = cwd.Folders.Where(f => Regex.IsMatch(f.Name, path) || f.Name.StartsWith(path)).FirstOrDefault();
+                    Folder nextPath = cwd.Folders.Where(f => f.Name == path || f.Name.StartsWith(path)).OrderBy(f => f.Name != path).FirstOrDefault();
 
                     if (nextPath != null) {
                         cwd = nextPath;
