@@ -50,9 +50,8 @@ namespace BrireRex.WebService
             }
             else
             {
-                // On failure the message is the request body, not the server's reply; for GET the
-                // request has no content, so this may fail instead.
-                throw new Exception(await response.RequestMessage.Content.ReadAsStringAsync());
+                // On failure the message is the server's reply.
+                throw new Exception(await response.Content.ReadAsStringAsync());
             }
         }
 
@@ -67,7 +66,7 @@ namespace BrireRex.WebService
             }
             else
             {
-                throw new Exception(await response.RequestMessage.Content.ReadAsStringAsync());
+                throw new Exception(await response.Content.ReadAsStringAsync());
             }
         }
 
@@ -81,7 +80,7 @@ namespace BrireRex.WebService
             }
             else
             {
-                throw new Exception(await response.RequestMessage.Content.ReadAsStringAsync());
+                throw new Exception(await response.Content.ReadAsStringAsync());
             }
         }
 
@@ -95,7 +94,7 @@ namespace BrireRex.WebService
             }
             else
             {
-                throw new Exception(await response.RequestMessage.Content.ReadAsStringAsync());
+                throw new Exception(await response.Content.ReadAsStringAsync());
             }
         }
     }
