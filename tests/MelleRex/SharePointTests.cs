@@ -12,9 +12,10 @@ namespace Tests.MelleRex
     public class SharePointTests
     {
         [Theory]
-        [InlineData("Consultas")]
-        [InlineData("")]
-        public void UploadAttachmentsBuildsTheProcessFolderAndNumbersRepeatedNames(string existing)
+        [InlineData("Consultas", "Consultas")]
+        [InlineData("", "Documentos")]
+        [InlineData("Consultas/12 ACME/10001", "12 ACME")]
+        public void UploadAttachmentsBuildsTheProcessFolderAndNumbersRepeatedNames(string existing, string deepest)
         {
             string root = Environment.GetEnvironmentVariable("SHAREPOINT_LOCAL_ROOT");
             if (string.IsNullOrEmpty(root)) Environment.SetEnvironmentVariable("SHAREPOINT_LOCAL_ROOT", root = Path.Combine(Path.GetTempPath(), "sharepoint-local"));
@@ -28,8 +29,8 @@ namespace Tests.MelleRex
                 string folder = "Consultas/12 ACME/0001", folderPath = folder + "/Anexos Recebidos";
 
                 // The walk stops at the deepest folder that exists, or the list's root folder, so
-                // UploadAttachments builds the rest.
-                Assert.Equal(existing == "" ? "Documentos" : existing, manager.GetFolder(documents, folderPath).Name);
+                // UploadAttachments builds the rest; a process "10001" is not taken for "0001".
+                Assert.Equal(deepest, manager.GetFolder(documents, folderPath).Name);
                 var built = manager.BuildFolder(documents, folderPath);
                 Assert.Equal("/sites/Consultas/Documentos/" + folderPath, built.ServerRelativeUrl);
 

@@ -84,7 +84,7 @@ namespace MelleRex.FenrelorExchangeManagement
         }
 
         /// <summary>
-        /// Each path segment is used as a regular expression against folder names. The walk stops
+        /// Each path segment is compared as written with folder names. The walk stops
         /// at the first segment that matches nothing and returns the deepest folder found so far,
         /// which is not necessarily the full path, or the list's root folder when even the first
         /// segment matches nothing.
@@ -102,12 +102,12 @@ namespace MelleRex.FenrelorExchangeManagement
                     context.Load(list.RootFolder.Folders);
                     context.ExecuteQuery();
 
-                    // Only the first segment is matched by pattern alone; deeper segments also
+                    // Only the first segment is matched by exact name alone; deeper segments also
                     // match by name prefix. If nothing matches here, the walk ends at the list's
                     // root folder.
                     parentFolder = list.RootFolder.Folders.Where(f =>
                     {
-                        return Regex.IsMatch(f.Name, directory);
+                        return f.Name == directory;
                     }).FirstOrDefault();
                     if (parentFolder == null)
                         return list.RootFolder;
@@ -118,16 +118,16 @@ namespace MelleRex.FenrelorExchangeManagement
                 Folder selectedFolder = null;
                 parentFolder.Folders.ToList().ForEach(f =>
                 {
-                    if (Regex.IsMatch(f.Name, directory))
+                    if (f.Name == directory)
                         selectedFolder = f;
                 });
 
-                // When several folders match, the first one wins. Because of the prefix test, a
-                // segment "12" also matches a folder named "123".
+                // When several folders match, the one of that exact name wins, else the first. Because
+                // of the prefix test, a segment "12" still matches a folder "123" when no "12" exists.
                 var folderList = parentFolder.Folders.Where(f =>
                 {
-                    return Regex.IsMatch(f.Name, directory) || f.Name.StartsWith(directory);
-                });
+                    return f.Name == directory || f.Name.StartsWith(directory);
+                }).OrderBy(f => f.Name != directory);
 
                 Folder root = folderList.FirstOrDefault();
                 if (root != null)
@@ -167,7 +167,7 @@ namespace MelleRex.FenrelorExchangeManagement
 
                     parentFolder = list.RootFolder.Folders.Where(f =>
                     {
-                        return Regex.IsMatch(f.Name, directory);
+                        return f.Name == directory;
                     }).FirstOrDefault();
                     if (parentFolder == null)
                     {
@@ -182,8 +182,8 @@ namespace MelleRex.FenrelorExchangeManagement
 
                 var folderList = parentFolder.Folders.Where(f =>
                 {
-                    return Regex.IsMatch(f.Name, directory) || f.Name.StartsWith(directory);
-                });
+                    return f.Name == directory || f.Name.StartsWith(directory);
+                }).OrderBy(f => f.Name != directory);
 
                 Folder root = folderList.FirstOrDefault();
 
