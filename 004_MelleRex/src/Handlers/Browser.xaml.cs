@@ -724,7 +724,9 @@ namespace MelleRex.Handlers
                           .Select(e => e.Value).ToArray())));
                     Directory.CreateDirectory(path);
                     string ocr_file = Helpers.Naming.GetFileFullPath(path, name, ext: ".ocr");
-                    ocr.Save(ocr_file);
+                    try { ocr.Save(ocr_file); }
+                    // A row whose file could not be written is not logged, so a later run captures it again.
+                    catch (Exception) { return; }
                     var cultureinfo = new System.Globalization.CultureInfo("pt-BR");
                     // Entries are joined with "||". hasLog splits on the same separator, so a log
                     // text that itself contains "||" will never match.
