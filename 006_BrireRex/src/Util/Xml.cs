@@ -44,8 +44,8 @@ namespace BrireRex.Util {
                 }
             }
             catch(Exception e) {
-                // A missing file or folder is not waited for; only a file that cannot be read yet is.
-                if(e is FileNotFoundException || e is DirectoryNotFoundException) {
+                // A missing file, folder or drive is not waited for; only a file that cannot be read yet is.
+                if(e is FileNotFoundException || e is DirectoryNotFoundException || e is DriveNotFoundException) {
                     throw;
                 }
                 else if(e is IOException) {
