@@ -276,6 +276,7 @@ namespace Tests.ZenmeTia
             {
                 // Thick lines tilted by 5 degrees come out level, in colour and as the 8bpp a threshold gives.
                 var tilted = Filled(400, 300, Color.White);
+                tilted.SetResolution(300, 300);
                 using (var gr = Graphics.FromImage(tilted))
                 {
                     gr.TranslateTransform(200, 150);
@@ -292,6 +293,7 @@ namespace Tests.ZenmeTia
                     // Deskewing keeps the page's size and format, and the content its scale: the middle line stays 300 long.
                     Assert.Equal(new Size(400, 300), level.Size);
                     Assert.Equal(format, level.PixelFormat);
+                    Assert.Equal(300, level.VerticalResolution);
                     var xs = (from x in Enumerable.Range(0, 400) from y in Enumerable.Range(140, 26)
                               where Luma(level.GetPixel(x, y)) < 100 select x).ToList();
                     Assert.InRange(xs.Max() - xs.Min(), 296, 304);

@@ -35,9 +35,15 @@ namespace ZenmeTia.Filtering
             img = rotateBilinear.Apply(img);
 
             // The straightened image is drawn back over the caller's bitmap, so its size and
-            // format are kept; an 8bpp grayscale bitmap takes no drawing, so it gets a grayscale copy.
+            // format are kept; an 8bpp grayscale bitmap takes no drawing, so it gets a grayscale copy
+            // at its resolution.
             if (bitmap.PixelFormat == PixelFormat.Format8bppIndexed)
-                return AForge.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(img);
+            {
+                img = AForge.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(img);
+                if (bitmap.HorizontalResolution > 0)
+                    img.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                return img;
+            }
             using (Graphics g = Graphics.FromImage(bitmap))
             {
                 g.DrawImage(img, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
