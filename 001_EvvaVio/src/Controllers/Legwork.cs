@@ -118,20 +118,20 @@ namespace EvvaVio.Controllers
                 // recorded as not found without searching.
                 if (fieldable.SearchOptions.RequiredSearchElements.Count > 0)
                 {
-                    bool someFound = false;
+                    bool someNotFound = false;
                     foreach (var element in fieldable.SearchOptions.RequiredSearchElements)
                     {
-                        bool found =
+                        bool notFound =
                             result.Where(f => f.FullName == element)
                                     .Where(f => f.isFound == false).FirstOrDefault() != null;
 
-                        if(found)
+                        if(notFound)
                         {
-                            someFound = true;
+                            someNotFound = true;
                         }
                     }
 
-                    if(someFound)
+                    if(someNotFound)
                     {
                         result.Add(new Field(fieldable.Name, fieldable.FullName, fieldable.SearchOptions.ContentType.Type, fieldable.Export, fieldable.Verification, false, string.Empty, 0,null));
                         continue;

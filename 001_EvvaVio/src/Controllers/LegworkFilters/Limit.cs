@@ -127,20 +127,20 @@ namespace EvvaVio.Controllers.LegworkFilters
         /// Returns the first hypothesis in list order among those sharing the maximum quality. An
         /// empty list makes Max throw; a null list throws as well.
         /// </summary>
-        public static Hypothesis Higher(List<Hypothesis> fields)
+        public static Hypothesis Higher(List<Hypothesis> hypotheses)
         {
-            int quality = fields.Cast<Hypothesis>().Select(field => field.Quality).Max();
-            return fields.Cast<Hypothesis>().Where(field => field.Quality == quality).ToList().First();
+            int quality = hypotheses.Cast<Hypothesis>().Select(hypothesis => hypothesis.Quality).Max();
+            return hypotheses.Cast<Hypothesis>().Where(hypothesis => hypothesis.Quality == quality).ToList().First();
         }
 
         /// <summary>
         /// Returns the first hypothesis in list order among those with the minimum quality; an
         /// empty list makes Min throw.
         /// </summary>
-        public static Hypothesis Lower(List<Hypothesis> fields)
+        public static Hypothesis Lower(List<Hypothesis> hypotheses)
         {
-            int quality = fields.Cast<Hypothesis>().Select(field => field.Quality).Min();
-            return fields.Cast<Hypothesis>().Where(field => field.Quality == quality).ToList().First();
+            int quality = hypotheses.Cast<Hypothesis>().Select(hypothesis => hypothesis.Quality).Min();
+            return hypotheses.Cast<Hypothesis>().Where(hypothesis => hypothesis.Quality == quality).ToList().First();
         }
     }
 

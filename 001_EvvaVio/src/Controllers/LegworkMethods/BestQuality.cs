@@ -16,8 +16,8 @@ namespace EvvaVio.Controllers.LegworkMethods
 
                 // First throws on an empty list, and the catch turns that into no candidates; on
                 // equal quality the earlier field wins.
-                var aux = fields.Cast<Field>().OrderByDescending(field => field.Quality).First();
-                result.Add(new Hypothesis(aux.Value, aux.Position, aux.Quality));
+                var best = fields.Cast<Field>().OrderByDescending(field => field.Quality).First();
+                result.Add(new Hypothesis(best.Value, best.Position, best.Quality));
                 return result;
             }
             catch

@@ -17,7 +17,7 @@ namespace EvvaVio.Controllers.LegworkMethods
             {
                 List<Hypothesis> result = new List<Hypothesis>();
 
-                int TotalQuality = 1;
+                int count = 1;
                 Hypothesis hypothesis = new Hypothesis(string.Empty, null, 0);
 
                 foreach (Field field in fields)
@@ -27,7 +27,7 @@ namespace EvvaVio.Controllers.LegworkMethods
                     hypothesis.Value += $" {field.Value}";
                     hypothesis.Value = hypothesis.Value.Trim();
                     // A running mean, so the merged quality is the average of the field qualities.
-                    hypothesis.Quality += (field.Quality - hypothesis.Quality) / TotalQuality++;
+                    hypothesis.Quality += (field.Quality - hypothesis.Quality) / count++;
                 }
                 result.Add(hypothesis);
 

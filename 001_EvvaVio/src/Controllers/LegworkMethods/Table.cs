@@ -17,15 +17,15 @@ namespace EvvaVio.Controllers.LegworkMethods
             List<SelreFen.Models.SearchRelationTypes.IRelation> headerRelations = relations.Relations.Where(ele => ele.Type == "TableHeader").ToList();
             // Header fields that were found (have a position) are matched by full name and ordered
             // left to right, so column order follows their horizontal position on the page.
-            List<Field> cflist = found.Where(x => x.Position != null && headerRelations.Select(r => r.Reference).Contains(x.FullName)).ToList().OrderBy(element => element.Position.Left).ToList();
+            List<Field> headerFields = found.Where(x => x.Position != null && headerRelations.Select(r => r.Reference).Contains(x.FullName)).ToList().OrderBy(element => element.Position.Left).ToList();
             // Fewer matched headers than header relations means the table cannot be laid out, so
             // no hypotheses are returned; so too when a bound field below was not found.
-            if (cflist.Count() < headerRelations.Count()) return new List<Hypothesis>();
+            if (headerFields.Count() < headerRelations.Count()) return new List<Hypothesis>();
             if (relations.Relations.Where(r => r.Type == "Above" || r.Type == "RightOf" || r.Type == "LeftOf").Any(r => found.Any(x => x.Position == null && r.Reference.Contains(x.FullName)))) return new List<Hypothesis>();
 
             // Rows start below the lowest header bottom; for example headers ending at 120 and 128
             // give a top of 128.
-            double top = cflist.Select(element => element.Position.Bottom).Max();
+            double top = headerFields.Select(element => element.Position.Bottom).Max();
             double bottom;
             // A bound of -1 means unbounded; the line and word filters below skip any side set to
             // -1.
