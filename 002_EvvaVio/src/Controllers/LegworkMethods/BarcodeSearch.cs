@@ -13,13 +13,13 @@ namespace EvvaVio.Controllers.LegworkMethods
         /// Returns one hypothesis per barcode, with confidence scaled to a 0-100 quality, e.g. 0.87
         /// becomes 87. The fraction is truncated, not rounded.
         /// </summary>
-        public static List<Hypothesis> Search(List<Barcode> page, SearchOptions options)
+        public static List<Hypothesis> Search(List<Barcode> barcodes, SearchOptions options)
         {
             List<Hypothesis> hypothesis = new List<Hypothesis>();
             // A null barcode list yields an empty list rather than an exception.
-            if (page != null)
+            if (barcodes != null)
             {
-                foreach (Barcode barcode in page)
+                foreach (Barcode barcode in barcodes)
                     hypothesis.Add(new Hypothesis(barcode.Value, barcode.Location, (int)(barcode.Confidence * 100)));
             }
 
