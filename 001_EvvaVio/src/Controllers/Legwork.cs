@@ -54,8 +54,8 @@ namespace EvvaVio.Controllers
             }
 
             /*Verify Missing fields*/
-            if (output.Pages.Cast<BrireRex.Binder.Output.Page>().SelectMany(p => p.SearchElements.Cast<BrireRex.Binder.Output.Field>(),
-                (p, f) => new { p, f }).Where(a => !a.f.isFound && schematics.SearchElements.All.Cast<SelreFen.Models.Field>().Where(arch => arch.SearchControl.Type is SelreFen.Models.SearchControlTypes.RequiredElement).Select(arch => arch.FullName).ToList().Contains(a.f.FullName))
+            if (output.Pages.SelectMany(p => p.SearchElements,
+                (p, f) => new { p, f }).Where(a => !a.f.isFound && schematics.SearchElements.All.Where(arch => arch.SearchControl.Type is SelreFen.Models.SearchControlTypes.RequiredElement).Select(arch => arch.FullName).ToList().Contains(a.f.FullName))
                 .Select(a => a.f).Count() > 0)
             {
                 return null;
@@ -160,7 +160,7 @@ namespace EvvaVio.Controllers
                     break;
 
                 case "BestQuality":
-                    options.AddRange(BestQuality.Search(found.Cast<Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(BestQuality.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
 
                 case "BetweenText":
@@ -192,11 +192,11 @@ namespace EvvaVio.Controllers
                     break;
 
                 case "FirstFound":
-                    options.AddRange(FirstFound.Search(found.Cast<Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(FirstFound.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
 
                 case "MergeFields":
-                    options.AddRange(MergeFields.Search(found.Cast<Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(MergeFields.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
 
                 case "Position":

@@ -129,8 +129,8 @@ namespace EvvaVio.Controllers.LegworkFilters
         /// </summary>
         public static Hypothesis Higher(List<Hypothesis> hypotheses)
         {
-            int quality = hypotheses.Cast<Hypothesis>().Select(hypothesis => hypothesis.Quality).Max();
-            return hypotheses.Cast<Hypothesis>().Where(hypothesis => hypothesis.Quality == quality).ToList().First();
+            int quality = hypotheses.Select(hypothesis => hypothesis.Quality).Max();
+            return hypotheses.Where(hypothesis => hypothesis.Quality == quality).ToList().First();
         }
 
         /// <summary>
@@ -139,8 +139,8 @@ namespace EvvaVio.Controllers.LegworkFilters
         /// </summary>
         public static Hypothesis Lower(List<Hypothesis> hypotheses)
         {
-            int quality = hypotheses.Cast<Hypothesis>().Select(hypothesis => hypothesis.Quality).Min();
-            return hypotheses.Cast<Hypothesis>().Where(hypothesis => hypothesis.Quality == quality).ToList().First();
+            int quality = hypotheses.Select(hypothesis => hypothesis.Quality).Min();
+            return hypotheses.Where(hypothesis => hypothesis.Quality == quality).ToList().First();
         }
     }
 
@@ -152,7 +152,7 @@ namespace EvvaVio.Controllers.LegworkFilters
         /// </summary>
         public static Field Go(List<Field> fields, string fullName, bool found)
         {
-            return fields.Cast<Field>().Where(field => field.FullName == fullName && ((found && field.isFound) ||!found)).FirstOrDefault();
+            return fields.Where(field => field.FullName == fullName && ((found && field.isFound) ||!found)).FirstOrDefault();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace EvvaVio.Controllers.LegworkMethods
 
                 // First throws on an empty list, and the catch turns that into no candidates; on
                 // equal quality the earlier field wins.
-                var best = fields.Cast<Field>().OrderByDescending(field => field.Quality).First();
+                var best = fields.OrderByDescending(field => field.Quality).First();
                 result.Add(new Hypothesis(best.Value, best.Position, best.Quality));
                 return result;
             }
