@@ -50,7 +50,7 @@ namespace EvvaVio.Controllers
 
                 // Any unfound field whose full name belongs to a RequiredElement on any page
                 // rejects the whole document.
-                if (result.Pages.Cast<Output.Page>().SelectMany(p => p.SearchElements.Cast<Output.Field>(), (p, f) => new { p, f }).Where(a => a.f.isFound == false && schematics.SearchElements.All.Cast<Field>().Where(arch => (arch.SearchControl.Type is SearchControlTypes.RequiredElement)).Select(arch => arch.FullName).ToList().Contains(a.f.FullName)).Select(a => a.f).Count() > 0)
+                if (result.Pages.SelectMany(p => p.SearchElements, (p, f) => new { p, f }).Where(a => a.f.isFound == false && schematics.SearchElements.All.Where(arch => (arch.SearchControl.Type is SearchControlTypes.RequiredElement)).Select(arch => arch.FullName).ToList().Contains(a.f.FullName)).Select(a => a.f).Count() > 0)
                 {
                     return null;
                 }
@@ -77,10 +77,10 @@ namespace EvvaVio.Controllers
 
                 // Every header element must be found, or the page does not match and null is
                 // returned.
-                if (schematics.SearchElements.Header.Elements.Cast<Field>().Count() > 0)
+                if (schematics.SearchElements.Header.Elements.Count() > 0)
                 {
                     List<Output.Field> fieldsHeader = Search(schematics.SearchElements.Header.Elements, page);
-                    if (fieldsHeader.Where(h => h.isFound).Count() != schematics.SearchElements.Header.Elements.Cast<Field>().Count())
+                    if (fieldsHeader.Where(h => h.isFound).Count() != schematics.SearchElements.Header.Elements.Count())
                         return null;
                 }
 
@@ -142,7 +142,7 @@ namespace EvvaVio.Controllers
                     options.AddRange(LegworkMethods.BarcodeSearch.Search(page.Barcodes, field.SearchOptions));
                     break;
                 case nameof(SearchModeTypes.BestQuality):
-                    options.AddRange(LegworkMethods.BestQuality.Search(found.Cast<Output.Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(LegworkMethods.BestQuality.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
                 case nameof(SearchModeTypes.BetweenText):
                     // Exactly two relations are needed, a start reference and an end reference.
@@ -192,10 +192,10 @@ namespace EvvaVio.Controllers
                     options.AddRange(LegworkMethods.ConstantValue.Search(field.SearchOptions.SearchValues));
                     break;
                 case nameof(SearchModeTypes.FirstFound):
-                    options.AddRange(LegworkMethods.FirstFound.Search(found.Cast<Output.Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(LegworkMethods.FirstFound.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
                 case nameof(SearchModeTypes.MergeFields):
-                    options.AddRange(LegworkMethods.MergeFields.Search(found.Cast<Output.Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(LegworkMethods.MergeFields.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
                 case nameof(SearchModeTypes.Position):
                     options.AddRange(LegworkMethods.Position.Search(page, new Location(field.SearchOptions.Rect.Top, field.SearchOptions.Rect.Right, field.SearchOptions.Rect.Bottom, field.SearchOptions.Rect.Left)));

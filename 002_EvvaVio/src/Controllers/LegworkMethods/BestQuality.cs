@@ -20,7 +20,7 @@ namespace EvvaVio.Controllers.LegworkMethods
 
                 // Ties keep the first field in list order, since OrderByDescending is a stable
                 // sort.
-                Field field = fields.Cast<Field>().OrderByDescending(f => f.Quality).First();
+                Field field = fields.OrderByDescending(f => f.Quality).First();
 
                 hypothesis.Add(new Hypothesis(field.Value, field.Position, field.Quality));
 
