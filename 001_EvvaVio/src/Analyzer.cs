@@ -15,13 +15,11 @@ namespace EvvaVio
         /// </summary>
         public BrireRex.Binder.Output.Document Apply(Schematics schematics, BrireRex.Binder.OCR.Document document)
         {
-            var Output = new Legwork().Match(schematics, document);
-            return Output;
+            return new Legwork().Match(schematics, document);
         }
         public BrireRex.Binder.Output.Page Apply(Schematics schematics, BrireRex.Binder.OCR.Page page)
         {
-            var Output = new Legwork().Match(schematics, page);
-            return Output;
+            return new Legwork().Match(schematics, page);
         }
         /// <summary>
         /// Returns the longest text found in the area, or null when the search returns null or
