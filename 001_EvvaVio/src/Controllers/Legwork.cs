@@ -54,8 +54,8 @@ namespace EvvaVio.Controllers
             }
 
             /*Verify Missing fields*/
-            if (output.Pages.Cast<BrireRex.Binder.Output.Page>().SelectMany(p => p.SearchElements.Cast<BrireRex.Binder.Output.Field>(),
-                (p, f) => new { p, f }).Where(a => !a.f.isFound && schematics.SearchElements.All.Cast<SelreFen.Models.Field>().Where(arch => arch.SearchControl.Type is SelreFen.Models.SearchControlTypes.RequiredElement).Select(arch => arch.FullName).ToList().Contains(a.f.FullName))
+            if (output.Pages.SelectMany(p => p.SearchElements,
+                (p, f) => new { p, f }).Where(a => !a.f.isFound && schematics.SearchElements.All.Where(arch => arch.SearchControl.Type is SelreFen.Models.SearchControlTypes.RequiredElement).Select(arch => arch.FullName).ToList().Contains(a.f.FullName))
                 .Select(a => a.f).Count() > 0)
             {
                 return null;
@@ -118,20 +118,20 @@ namespace EvvaVio.Controllers
                 // recorded as not found without searching.
                 if (fieldable.SearchOptions.RequiredSearchElements.Count > 0)
                 {
-                    bool someFound = false;
+                    bool someNotFound = false;
                     foreach (var element in fieldable.SearchOptions.RequiredSearchElements)
                     {
-                        bool found =
+                        bool notFound =
                             result.Where(f => f.FullName == element)
                                     .Where(f => f.isFound == false).FirstOrDefault() != null;
 
-                        if(found)
+                        if(notFound)
                         {
-                            someFound = true;
+                            someNotFound = true;
                         }
                     }
 
-                    if(someFound)
+                    if(someNotFound)
                     {
                         result.Add(new Field(fieldable.Name, fieldable.FullName, fieldable.SearchOptions.ContentType.Type, fieldable.Export, fieldable.Verification, false, string.Empty, 0,null));
                         continue;
@@ -160,7 +160,7 @@ namespace EvvaVio.Controllers
                     break;
 
                 case "BestQuality":
-                    options.AddRange(BestQuality.Search(found.Cast<Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(BestQuality.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
 
                 case "BetweenText":
@@ -192,11 +192,11 @@ namespace EvvaVio.Controllers
                     break;
 
                 case "FirstFound":
-                    options.AddRange(FirstFound.Search(found.Cast<Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(FirstFound.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
 
                 case "MergeFields":
-                    options.AddRange(MergeFields.Search(found.Cast<Field>().Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
+                    options.AddRange(MergeFields.Search(found.Where(f => field.SearchOptions.SearchValues.Contains(f.FullName)).ToList()));
                     break;
 
                 case "Position":
