@@ -174,7 +174,7 @@ namespace ZenmeTia.Pdf.Text
 
             // Every character gets the same width, the chunk span divided by its length; 5
             // characters over 50 units gives 10 units each.
-            float singleWidth = (float)(end[Vector.I1] - start[Vector.I1]) / (float)texto.Length;
+            float singleWidth = (end[Vector.I1] - start[Vector.I1]) / (float)texto.Length;
 
             var lastChar = string.Empty;
 
