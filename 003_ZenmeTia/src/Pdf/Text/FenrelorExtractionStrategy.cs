@@ -119,9 +119,7 @@ namespace ZenmeTia.Pdf.Text
                 if (paragraphs.Count > 0)
                     areas.Add(new Area(1, new Location(paragraphs.First().Location.Top, paragraphs.Last().Location.Right, paragraphs.First().Location.Bottom, paragraphs.First().Location.Left), paragraphs));
 
-                Page page = new Page(0, "", areas, new List<Barcode>());
-
-                return page;
+                return new Page(0, "", areas, new List<Barcode>());
             }
         }
 

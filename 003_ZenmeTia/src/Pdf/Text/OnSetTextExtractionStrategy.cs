@@ -171,9 +171,7 @@ namespace ZenmeTia.Pdf.Text
                                                        parags.First().Location.Bottom,
                                                        parags.First().Location.Left), parags));
 
-                    Page page = new Page(0, "", areas, new List<Barcode>());
-
-                    return page;
+                    return new Page(0, "", areas, new List<Barcode>());
                 }
                 catch (Exception e)
                 {
