@@ -191,7 +191,7 @@ namespace ZenmeTia.Pdf.Text
             var xD = renderInfo.GetDescentLine().GetStartPoint();
             var xA = renderInfo.GetAscentLine().GetEndPoint();
 
-            iTextSharp.text.Rectangle current = new iTextSharp.text.Rectangle(xD[0], xD[1], xA[0], xA[1]);
+            iTextSharp.text.Rectangle current = new iTextSharp.text.Rectangle(xD[Vector.I1], xD[Vector.I2], xA[Vector.I1], xA[Vector.I2]);
 
             //Exporta toda a informação junto com a localização de blocos de texto
             string fontFamily = "Verdana";
