@@ -119,9 +119,7 @@ namespace ZenmeTia.Pdf.Text
                 if (paragraphs.Count > 0)
                     areas.Add(new Area(1, new Location(paragraphs.First().Location.Top, paragraphs.Last().Location.Right, paragraphs.First().Location.Bottom, paragraphs.First().Location.Left), paragraphs));
 
-                Page page = new Page(0, "", areas, new List<Barcode>());
-
-                return page;
+                return new Page(0, "", areas, new List<Barcode>());
             }
         }
 
@@ -174,7 +172,7 @@ namespace ZenmeTia.Pdf.Text
 
             // Every character gets the same width, the chunk span divided by its length; 5
             // characters over 50 units gives 10 units each.
-            float singleWidth = (float)(end[Vector.I1] - start[Vector.I1]) / (float)texto.Length;
+            float singleWidth = (end[Vector.I1] - start[Vector.I1]) / (float)texto.Length;
 
             var lastChar = string.Empty;
 
