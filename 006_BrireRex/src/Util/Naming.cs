@@ -87,7 +87,6 @@ namespace BrireRex.Util {
                 foreach (string expected in split) {
 
                     replaced = fields?
-                        .Cast<Field>()
                         .Where(field => "{" + field.Name + "}" == expected && field.Value.Trim() != string.Empty)
                         .OrderByDescending(field => field.Quality)
                         .Select(field => field.Value)

@@ -27,7 +27,7 @@ namespace BrireRex.Binder.Output
             {
                 // Returns a new bag built on each read. Adding to it does not change
                 // SearchElements.
-                return new ConcurrentBag<Field>(SearchElements.Cast<Field>().Where(field => field.FullName.StartsWith("SearchElements.Header")));
+                return new ConcurrentBag<Field>(SearchElements.Where(field => field.FullName.StartsWith("SearchElements.Header")));
             }
         }
 
@@ -35,7 +35,7 @@ namespace BrireRex.Binder.Output
         {
             get
             {
-                return new ConcurrentBag<Field>(SearchElements.Cast<Field>().Where(field => field.FullName.StartsWith("SearchElements.Footer")));
+                return new ConcurrentBag<Field>(SearchElements.Where(field => field.FullName.StartsWith("SearchElements.Footer")));
             }
         }
 
@@ -43,7 +43,7 @@ namespace BrireRex.Binder.Output
         {
             get
             {
-                return new ConcurrentBag<Field>(SearchElements.Cast<Field>().Where(field => field.FullName.StartsWith("SearchElements.Fields")));
+                return new ConcurrentBag<Field>(SearchElements.Where(field => field.FullName.StartsWith("SearchElements.Fields")));
             }
         }
 

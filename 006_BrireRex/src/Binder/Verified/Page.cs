@@ -26,7 +26,7 @@ namespace BrireRex.Binder.Verified
             {
                 // Fields are grouped by the prefix of FullName, e.g. "SearchElements.Header.Date"
                 // falls under Header. A null FullName throws here.
-                return SearchElements.Cast<Field>().Where(field => field.FullName.StartsWith("SearchElements.Header")).ToList();
+                return SearchElements.Where(field => field.FullName.StartsWith("SearchElements.Header")).ToList();
             }
         }
 
@@ -34,7 +34,7 @@ namespace BrireRex.Binder.Verified
         {
             get
             {
-                return SearchElements.Cast<Field>().Where(field => field.FullName.StartsWith("SearchElements.Footer")).ToList();
+                return SearchElements.Where(field => field.FullName.StartsWith("SearchElements.Footer")).ToList();
             }
         }
 
@@ -42,7 +42,7 @@ namespace BrireRex.Binder.Verified
         {
             get
             {
-                return SearchElements.Cast<Field>().Where(field => field.FullName.StartsWith("SearchElements.Fields")).ToList();
+                return SearchElements.Where(field => field.FullName.StartsWith("SearchElements.Fields")).ToList();
             }
         }
 
