@@ -183,7 +183,7 @@ namespace BrireRex.Binder.OCR
         }
         private Page loadPage(int index, HtmlNode info, string text, List<Barcode> barcodes)
         {
-            string[] bbox = info.Attributes["title"].Value.ToString().Split(';');
+            string[] bbox = info.Attributes["title"].Value.Split(';');
 
             List<Area> list = new List<Area>();
             int i = 0;
@@ -213,7 +213,7 @@ namespace BrireRex.Binder.OCR
 
         private Area loadArea(int index, HtmlNode info)
         {
-            string[] bbox = info.Attributes["title"].Value.ToString().Split(';');
+            string[] bbox = info.Attributes["title"].Value.Split(';');
             List<Paragraph> list = new List<Paragraph>();
             int i = 0;
             // SelectNodes returns null when nothing matches, so an area with no p children throws
@@ -238,7 +238,7 @@ namespace BrireRex.Binder.OCR
 
         private Paragraph loadParagraph(int index, HtmlNode info)
         {
-            string[] bbox = info.Attributes["title"].Value.ToString().Split(';');
+            string[] bbox = info.Attributes["title"].Value.Split(';');
             List<Line> list = new List<Line>();
             int i = 0;
             foreach (HtmlNode node in info.SelectNodes("span"))
@@ -261,7 +261,7 @@ namespace BrireRex.Binder.OCR
 
         private Line loadLine(int index, HtmlNode info)
         {
-            string[] bbox = info.Attributes["title"].Value.ToString().Split(';');
+            string[] bbox = info.Attributes["title"].Value.Split(';');
             List<Word> list = new List<Word>();
             int i = 0;
             // Words are the span children of a line span. A line whose words are not spans throws
@@ -284,7 +284,7 @@ namespace BrireRex.Binder.OCR
 
         private Word loadWord(int index, HtmlNode info)
         {
-            string[] bbox = info.Attributes["title"].Value.ToString().Split(';');
+            string[] bbox = info.Attributes["title"].Value.Split(';');
 
             return new Word(index,
                 int.Parse(bbox[1].Replace("x_wconf", string.Empty)),

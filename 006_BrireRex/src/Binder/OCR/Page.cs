@@ -78,7 +78,7 @@ namespace BrireRex.Binder.OCR
         {
             // Throws if the element has no "text" descendant.
             text = node.GetElementsByTagName("text")[0].InnerText;
-            index = int.Parse(node.GetAttribute("index").ToString());
+            index = int.Parse(node.GetAttribute("index"));
             barcodes = new List<Barcode>();
             foreach (XmlElement xmlBarcode in node.GetElementsByTagName("barcode")) 
                 barcodes.Add(new Barcode(xmlBarcode));

@@ -61,7 +61,7 @@ namespace BrireRex.Binder.Output {
 			this.path= xmlPath;
 			this.FileName = System.IO.Path.GetFileNameWithoutExtension(xmlPath);
 			// The file is loaded decrypted only when encrypted is true.
-			this.Load(xmlPath, MAINTAG, encrypted ? true : false, encrypted);
+			this.Load(xmlPath, MAINTAG, encrypted, encrypted);
 			XmlNode main = GetElementsByTagName(MAINTAG).Item(0);
 			// A missing Status attribute becomes an empty string.
 			this.Status = main.Attributes["Status"]?.Value ?? string.Empty;
