@@ -54,7 +54,6 @@ namespace BrireRex.Util {
                 }
                 
                 else {	  
-                    var ex = e.GetType().FullName;
                     LoadXml(xml);
                 }          
             }                
@@ -86,7 +85,6 @@ namespace BrireRex.Util {
                 XmlAttribute attr = DocumentElement.Attributes["timestamp"];
                 attr.Value = timestamp;
                 
-                var b = GetElementsByTagName(content)?[0].InnerXml;
                 DocumentElement.Attributes["key"].Value = Encrypt(GetElementsByTagName(content)?[0].InnerXml + timestamp);
             }
 

@@ -35,8 +35,7 @@ namespace BrireRex.WebService
             try
             {
                 // Wraps the single body into an array; only data[0] is ever sent by PUT and POST.
-                var d = new string[] { data };
-                return this._request(method, uri, user, pass, d, file);
+                return this._request(method, uri, user, pass, new string[] { data }, file);
             }
             catch (Exception err)
             {
@@ -133,8 +132,7 @@ namespace BrireRex.WebService
 
             try
             {
-                var retorno = ReadResponse(req.GetResponse());
-                return retorno;
+                return ReadResponse(req.GetResponse());
             }
             catch (WebException)
             {
@@ -162,8 +160,7 @@ namespace BrireRex.WebService
             
             try
             {
-                var retorno = ReadResponse(req.GetResponse());
-                return retorno;
+                return ReadResponse(req.GetResponse());
             }
             catch (WebException we)
             {
