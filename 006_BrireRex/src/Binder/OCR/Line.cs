@@ -149,24 +149,24 @@ namespace BrireRex.Binder.OCR
             // letters gives 20. An empty Text divides by zero.
             int letterWidth = (int)((word_max.Location.Right - word_max.Location.Left) / word_max.Text.Length);
 
-            List<Word> me = new List<Word>();
+            List<Word> run = new List<Word>();
             for (int i = 0; i < wors.Count; i++)
             {
                 // A gap wider than two letter widths ends the run, so words far apart on the line
                 // are not merged. Example: with letterWidth 20, a 41 gap breaks.
-                if (me.Count != 0 && wors[i].Location.Left - me.Last().Location.Right > letterWidth * 2)
+                if (run.Count != 0 && wors[i].Location.Left - run.Last().Location.Right > letterWidth * 2)
                     break;
-                me.Add(wors[i]);
+                run.Add(wors[i]);
             }
             Word enlazada = new Word(
                 -1,
-                System.Convert.ToInt32(me.Select(word => word.Quality).Average()),
+                System.Convert.ToInt32(run.Select(word => word.Quality).Average()),
                 new Location(
-                me.Select(word => word.Location.Top).Min(),
-                me.Select(word => word.Location.Right).Max(),
-                me.Select(word => word.Location.Bottom).Max(),
-                me.Where(word => word.Index >= begin && word.Index <= end).Select(word => word.Location.Left).Min()),
-                string.Join(" ", me.Select(word => word.Text).ToArray())
+                run.Select(word => word.Location.Top).Min(),
+                run.Select(word => word.Location.Right).Max(),
+                run.Select(word => word.Location.Bottom).Max(),
+                run.Where(word => word.Index >= begin && word.Index <= end).Select(word => word.Location.Left).Min()),
+                string.Join(" ", run.Select(word => word.Text).ToArray())
                 );
             // Top and bottom are reset to the line's own box, so every candidate spans the full
             // line height.

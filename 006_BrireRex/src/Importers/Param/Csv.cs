@@ -9,8 +9,8 @@ namespace BrireRex.Importers.Param {
         public Csv(string header, string value) {
             this.header = header; this.value = value;
         }
-        public Csv(int header, string value) {
-            this.index = header; this.value = value; this.header = string.Empty;
+        public Csv(int index, string value) {
+            this.index = index; this.value = value; this.header = string.Empty;
         }
         /// <summary>
         /// When built with an index the header is empty, so the index is returned as text and
