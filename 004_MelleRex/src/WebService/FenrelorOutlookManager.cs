@@ -29,7 +29,7 @@ namespace MelleRex.WebService
             this.ExchangeServiceUrl = exchangeServiceUrl == null ? "https://outlook.office365.com/EWS/Exchange.asmx" : exchangeServiceUrl;
         }
 
-        public void blah()
+        public void LoadUnreadInboxMessages()
         {
             var service = this.makeConnectionApiKey().Result;
 
