@@ -29,14 +29,14 @@ namespace MelleRex.Models.AASP
         public string GetParamValue(string paramName)
         {
             object obj = this;
-            string[] octets = paramName.Split('.');
-            if (octets.Length == 1)
+            string[] segments = paramName.Split('.');
+            if (segments.Length == 1)
             {
                 object result = obj.GetType().GetProperty(paramName).GetValue(obj); ;
                 return result == null ? "" : result.ToString();
             }
 
-            foreach (string paramN in octets)
+            foreach (string paramN in segments)
             {
                 if (obj == null)
                     break;

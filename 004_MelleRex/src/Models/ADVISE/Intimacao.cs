@@ -30,8 +30,8 @@ namespace MelleRex.Models.ADVISE
         public string GetParamValue(string paramName)
         {
             object obj = this;
-            string[] octets = paramName.Split('.');
-            if (octets.Length == 1)
+            string[] segments = paramName.Split('.');
+            if (segments.Length == 1)
             {
                 object result = obj.GetType().GetProperty(paramName).GetValue(obj); ;
                 return result == null ? "" : result.ToString();
@@ -39,7 +39,7 @@ namespace MelleRex.Models.ADVISE
 
             // An unknown segment stops the walk early, so the value reached so far is returned as
             // text rather than failing.
-            foreach (string paramN in octets)
+            foreach (string paramN in segments)
             {
                 if (obj == null)
                     break;
