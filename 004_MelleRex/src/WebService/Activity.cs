@@ -89,8 +89,7 @@ namespace MelleRex.WebService
         {
             string response = new Client(WSProperties.UrlApi)._request("GET",
                 WSProperties.ActivitiesToSync, WSProperties.Token, null, string.Empty);
-            var json = JsonConvert.DeserializeObject<List<Models.ZFlow.Activity>>(response);
-            return json;
+            return JsonConvert.DeserializeObject<List<Models.ZFlow.Activity>>(response);
         }
 
         internal List<Models.ZFlow.Activity> ActivitiesToCreateDataJuri()
@@ -98,8 +97,7 @@ namespace MelleRex.WebService
             string response = new Client(WSProperties.UrlApi)._request("GET",
                 WSProperties.ActivitiesToCreateDataJuri, WSProperties.Token, null, string.Empty);
             JavaScriptSerializer jsser = new JavaScriptSerializer();
-            List<Models.ZFlow.Activity> json = jsser.Deserialize<List<Models.ZFlow.Activity>>(response);
-            return json;
+            return jsser.Deserialize<List<Models.ZFlow.Activity>>(response);
         }
 
         /// <summary>
@@ -115,8 +113,7 @@ namespace MelleRex.WebService
                 }));
             
             JavaScriptSerializer jsser = new JavaScriptSerializer();
-            List<Models.ZFlow.Activity> json = jsser.Deserialize<List<Models.ZFlow.Activity>>(response);
-            return json;
+            return jsser.Deserialize<List<Models.ZFlow.Activity>>(response);
         }
         
         /// <summary>
@@ -134,8 +131,7 @@ namespace MelleRex.WebService
                 }));
             
             JavaScriptSerializer jsser = new JavaScriptSerializer();
-            List<Models.ZFlow.Activity> json = jsser.Deserialize<List<Models.ZFlow.Activity>>(response);
-            return json;
+            return jsser.Deserialize<List<Models.ZFlow.Activity>>(response);
         }
 
         /// <summary>

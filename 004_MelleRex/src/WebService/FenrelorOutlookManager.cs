@@ -88,9 +88,8 @@ namespace MelleRex.WebService
 
                     // The message is bound by the ID returned from sending. A failed send has
                     // already thrown.
-                    var itemid = id;
                     // Bind the sent item to an EmailMessage
-                    var mimeMessage = EmailMessage.Bind(service, itemid);
+                    var mimeMessage = EmailMessage.Bind(service, id);
 
                     // Load the properties specified in the propertySet parameter
                     mimeMessage.Load(new Microsoft.Exchange.WebServices.Data.PropertySet(ItemSchema.MimeContent));

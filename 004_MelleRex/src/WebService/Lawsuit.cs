@@ -20,9 +20,7 @@ namespace MelleRex.WebService
             string response = client._request("GET", WSProperties.LawsuitsToSync, WSProperties.Token, contentType: null, body: string.Empty);
             // The response body is passed straight to the JSON deserializer, so an empty or
             // non-JSON reply surfaces as a deserialization error or a null list.
-            var listLawsuits = Newtonsoft.Json.JsonConvert.DeserializeObject<List<MelleRex.Models.ZFlow.Lawsuit>>(response);
-
-            return listLawsuits;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<List<MelleRex.Models.ZFlow.Lawsuit>>(response);
         }
 
         internal string UpdateUrl(MelleRex.Models.ZFlow.Lawsuit lawsuit)

@@ -20,9 +20,7 @@ namespace MelleRex.WebService
             // The response body is passed straight to the JSON deserializer, so an empty or
             // non-JSON reply surfaces as a deserialization error or a null list.
             string response = client._request("GET", WSProperties.LawsuitDemandsToSync, WSProperties.Token, contentType: null, body: string.Empty);
-            var listLawsuitDemands = Newtonsoft.Json.JsonConvert.DeserializeObject<List<MelleRex.Models.ZFlow.LawsuitDemand>>(response);
-
-            return listLawsuitDemands;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<List<MelleRex.Models.ZFlow.LawsuitDemand>>(response);
         }
 
         internal string UpdateUrl(MelleRex.Models.ZFlow.LawsuitDemand LawsuitDemand)

@@ -20,9 +20,7 @@ namespace MelleRex.WebService
             string response = client._request("GET", WSProperties.LawsuitPhasesToSync, WSProperties.Token, contentType: null, body: string.Empty);
             // The response body is passed straight to the JSON deserializer, so an empty or
             // non-JSON reply surfaces as a deserialization error or a null list.
-            var listLawsuitsPhase = Newtonsoft.Json.JsonConvert.DeserializeObject<List<MelleRex.Models.ZFlow.LawsuitPhase>>(response);
-
-            return listLawsuitsPhase;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<List<MelleRex.Models.ZFlow.LawsuitPhase>>(response);
         }
 
         internal string UpdateUrl(MelleRex.Models.ZFlow.LawsuitPhase lawsuitPhase)

@@ -22,9 +22,8 @@ namespace MelleRex.WebService
             
             // The raw response string is returned as dynamic, so callers get text, not a parsed
             // object.
-            string response = new Client(WSProperties.UrlApi)._request("POST",
+            return new Client(WSProperties.UrlApi)._request("POST",
                 WSProperties.CheckResponsibleAvailability, token, null, json);
-            return response;
         }
     }
 }
