@@ -18,7 +18,7 @@ namespace MelleRex.Models.ZFlow
         public void UpdateLinkOnZion()
         {
             // Sends this attachment's Link. The reply is not inspected.
-            string str = new MelleRex.WebService.Activity().UpdateAttachmentLink(this);
+            new MelleRex.WebService.Activity().UpdateAttachmentLink(this);
         }
     }
 
@@ -104,7 +104,7 @@ namespace MelleRex.Models.ZFlow
             {
                // The catch below only rethrows, so any exception from the service reaches the
                // caller with its stack trace intact.
-               string str = new MelleRex.WebService.Activity().ActivityCreate(this);
+               new MelleRex.WebService.Activity().ActivityCreate(this);
             }
             catch (Exception)
             {
@@ -114,30 +114,30 @@ namespace MelleRex.Models.ZFlow
 
         public void UpdateActivityUrl()
         {
-            string str = new MelleRex.WebService.Activity().UpdateActivityUrl(this);
+            new MelleRex.WebService.Activity().UpdateActivityUrl(this);
         }
 
         public void UpdateActivityFieldValue(string name, string value)
         {
-            string str = new MelleRex.WebService.Activity().UpdateActivityFieldValue(this, name, value);
+            new MelleRex.WebService.Activity().UpdateActivityFieldValue(this, name, value);
         }
 
         public void UpdateActivitySycn(int syncStatus)
         {
-            string str = new MelleRex.WebService.Activity().UpdateActivitySync(this, syncStatus);
+            new MelleRex.WebService.Activity().UpdateActivitySync(this, syncStatus);
         }
 
         public void CanceledActivity()
         {
             // The returned list is not used, so only the service-side effect matters.
-            List<Activity> activityList = new MelleRex.WebService.Activity().ActivityCanceled(this);
+            new MelleRex.WebService.Activity().ActivityCanceled(this);
 
         }
 
         public void DoneActivity()
         {
             // Marks the activity done on the service. The reply is ignored.
-            string str = new MelleRex.WebService.Activity().ActivityDone(this);
+            new MelleRex.WebService.Activity().ActivityDone(this);
         }
     }
 

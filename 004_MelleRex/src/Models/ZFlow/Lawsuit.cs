@@ -65,13 +65,13 @@ namespace MelleRex.Models.ZFlow
         public void UpdateUrl()
         {
             // Pushes Link back to the web service. The result is discarded.
-            string str = new MelleRex.WebService.Lawsuit().UpdateUrl(this);
+            new MelleRex.WebService.Lawsuit().UpdateUrl(this);
         }
 
         public void UpdateSycn(int syncStatus)
         {
             // Status is sent as given, with no range check here.
-            string str = new MelleRex.WebService.Lawsuit().UpdateSync(this, syncStatus);
+            new MelleRex.WebService.Lawsuit().UpdateSync(this, syncStatus);
         }
     }
 }

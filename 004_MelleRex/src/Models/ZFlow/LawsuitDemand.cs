@@ -47,13 +47,13 @@ namespace MelleRex.Models.ZFlow
         {
             // The service reply is discarded. Failures surface only as exceptions thrown by the
             // call.
-            string str = new MelleRex.WebService.LawsuitDemand().UpdateUrl(this);
+            new MelleRex.WebService.LawsuitDemand().UpdateUrl(this);
         }
 
         public void UpdateSycn(int syncStatus)
         {
             // Sends the given status code together with this record. Any string reply is ignored.
-            string str = new MelleRex.WebService.LawsuitDemand().UpdateSync(this, syncStatus);
+            new MelleRex.WebService.LawsuitDemand().UpdateSync(this, syncStatus);
         }
     }
 }

@@ -52,14 +52,14 @@ namespace MelleRex.Models.ZFlow
         public void UpdateUrl()
         {
             // Sends this phase's Link to the service. The response string is discarded.
-            string str = new MelleRex.WebService.LawsuitPhase().UpdateUrl(this);
+            new MelleRex.WebService.LawsuitPhase().UpdateUrl(this);
         }
 
         public void UpdateSycn(int syncStatus)
         {
             // Reports the sync status for this phase, with SyncId identifying the pending action.
             // The reply is ignored.
-            string str = new MelleRex.WebService.LawsuitPhase().UpdateSync(this, syncStatus);
+            new MelleRex.WebService.LawsuitPhase().UpdateSync(this, syncStatus);
         }
     }
 }

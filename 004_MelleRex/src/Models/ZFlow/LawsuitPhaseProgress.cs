@@ -59,13 +59,13 @@ namespace MelleRex.Models.ZFlow
         {
             // Each call builds a new service client. The returned text is dropped, so a failure is
             // only visible through an exception.
-            string str = new MelleRex.WebService.LawsuitPhaseProgress().UpdateUrl(this);
+            new MelleRex.WebService.LawsuitPhaseProgress().UpdateUrl(this);
         }
 
         public void UpdateSycn(int syncStatus)
         {
             // Status value is passed through unchanged, and the reply is ignored.
-            string str = new MelleRex.WebService.LawsuitPhaseProgress().UpdateSync(this, syncStatus);
+            new MelleRex.WebService.LawsuitPhaseProgress().UpdateSync(this, syncStatus);
         }
     }
 }
