@@ -29,7 +29,7 @@ namespace MelleRex.WebService
             this.ExchangeServiceUrl = exchangeServiceUrl == null ? "https://outlook.office365.com/EWS/Exchange.asmx" : exchangeServiceUrl;
         }
 
-        public void blah()
+        public void LoadUnreadInboxMessages()
         {
             var service = this.makeConnectionApiKey().Result;
 
@@ -88,9 +88,8 @@ namespace MelleRex.WebService
 
                     // The message is bound by the ID returned from sending. A failed send has
                     // already thrown.
-                    var itemid = id;
                     // Bind the sent item to an EmailMessage
-                    var mimeMessage = EmailMessage.Bind(service, itemid);
+                    var mimeMessage = EmailMessage.Bind(service, id);
 
                     // Load the properties specified in the propertySet parameter
                     mimeMessage.Load(new Microsoft.Exchange.WebServices.Data.PropertySet(ItemSchema.MimeContent));
