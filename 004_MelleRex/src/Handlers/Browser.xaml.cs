@@ -522,9 +522,9 @@ namespace MelleRex.Handlers
             main = new Thread(() =>
             {
                 bool executeAllActions = true;
-                string filePath = File.ReadAllText(@file);
+                string json = File.ReadAllText(@file);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                Dictionary<string, string> dataInformation = serializer.Deserialize<Dictionary<string, string>>(filePath);
+                Dictionary<string, string> dataInformation = serializer.Deserialize<Dictionary<string, string>>(json);
                 foreach (KeyValuePair<string, string> pair in dataInformation)
                 {
                     dictionaryValues.Add(pair.Key.Replace(' ', '_'), valueHelper(pair));
@@ -557,9 +557,9 @@ namespace MelleRex.Handlers
             {
                 bool executeAllActions = true;
                 List<Models.Source.Action> actions = Source.BlockElements.Where(be => be.Name == "CreateLawsuitPhaseProgressLocal").FirstOrDefault().Actions;
-                string filePath = File.ReadAllText(@file);
+                string json = File.ReadAllText(@file);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                Dictionary<string, string> dataInformation = serializer.Deserialize<Dictionary<string, string>>(filePath);
+                Dictionary<string, string> dataInformation = serializer.Deserialize<Dictionary<string, string>>(json);
                 foreach (KeyValuePair<string, string> pair in dataInformation)
                 {
                     dictionaryValues.Add(pair.Key.Replace(' ', '_'), pair.Value);
@@ -588,9 +588,9 @@ namespace MelleRex.Handlers
             main = new Thread(() =>
             {
                 bool executeAllActions = true;
-                string filePath = File.ReadAllText(@file);
+                string json = File.ReadAllText(@file);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                Dictionary<string, string> dataInformation = serializer.Deserialize<Dictionary<string, string>>(filePath);
+                Dictionary<string, string> dataInformation = serializer.Deserialize<Dictionary<string, string>>(json);
                 foreach (KeyValuePair<string, string> pair in dataInformation)
                 {
                     dictionaryValues.Add(pair.Key.Replace(' ', '_'), valueHelper(pair));
@@ -846,7 +846,7 @@ namespace MelleRex.Handlers
                 DictionaryValues.Add("DataFatal", Shift.formatDate(activity.DateFinal, "dd/MM/yyyy", "pt-BR"));
 
                 List<Action> createCommentActions;
-                List<Action> createCommentAction;
+                List<Action> createParecerActions;
 
                 foreach (ActionsElement actionsElement in Source.ActionsElements)
                 {
@@ -863,10 +863,10 @@ namespace MelleRex.Handlers
                     if(activity.TypeId == 1)
                     {
                         DictionaryValues.Add("ActivityParecer", activity.Parecer);
-                        createCommentAction = Source.BlockElements.Where(be => be.Name == "CreateParecer").FirstOrDefault().Actions;
-                        if(createCommentAction != null)
+                        createParecerActions = Source.BlockElements.Where(be => be.Name == "CreateParecer").FirstOrDefault().Actions;
+                        if(createParecerActions != null)
                         {
-                            foreach (Action action in createCommentAction)
+                            foreach (Action action in createParecerActions)
                             {
                                 Task<bool> task = executeAction(action);
                                 task.Wait();
@@ -923,22 +923,22 @@ namespace MelleRex.Handlers
                             task.Wait();
                             execute = task.Result;
                         }
-                        Activity _activity = new Activity();
-                        _activity.EntityId = activity.EntityId;
-                        _activity.ParentId = activity.Id;
-                        _activity.Date = dictionaryValues["DeadlineDate"];
-                        _activity.DateFinal = dictionaryValues["DeadlineFinal"];
-                        _activity.TypeId = 4;
-                        _activity.Subject = dictionaryValues["DeadlineSubject"];
-                        _activity.Client = dictionaryValues["Cliente"];
-                        _activity.Sponsor = dictionaryValues["DeadlineResponser"];
-                        _activity.Fields.Add("1", _activity.Client);
-                        _activity.Fields.Add("2", _activity.Sponsor);
-                        _activity.Fields.Add("3", !String.IsNullOrEmpty(activity.ProcessNumber) ? activity.ProcessNumber : "");
-                        _activity.Fields.Add("4", dictionaryValues["URL da atividade"]);
-                        _activity.Fields.Add("5", activity.ProcessURL != null ? activity.ProcessURL : "");
-                        _activity.Fields.Add("6", activity.Sharepoint != null ? activity.Sharepoint : "");
-                        _activity.createActivity();
+                        Activity deadlineActivity = new Activity();
+                        deadlineActivity.EntityId = activity.EntityId;
+                        deadlineActivity.ParentId = activity.Id;
+                        deadlineActivity.Date = dictionaryValues["DeadlineDate"];
+                        deadlineActivity.DateFinal = dictionaryValues["DeadlineFinal"];
+                        deadlineActivity.TypeId = 4;
+                        deadlineActivity.Subject = dictionaryValues["DeadlineSubject"];
+                        deadlineActivity.Client = dictionaryValues["Cliente"];
+                        deadlineActivity.Sponsor = dictionaryValues["DeadlineResponser"];
+                        deadlineActivity.Fields.Add("1", deadlineActivity.Client);
+                        deadlineActivity.Fields.Add("2", deadlineActivity.Sponsor);
+                        deadlineActivity.Fields.Add("3", !String.IsNullOrEmpty(activity.ProcessNumber) ? activity.ProcessNumber : "");
+                        deadlineActivity.Fields.Add("4", dictionaryValues["URL da atividade"]);
+                        deadlineActivity.Fields.Add("5", activity.ProcessURL != null ? activity.ProcessURL : "");
+                        deadlineActivity.Fields.Add("6", activity.Sharepoint != null ? activity.Sharepoint : "");
+                        deadlineActivity.createActivity();
 
                         DictionaryValues.Remove("DeadlineResponser");
                         DictionaryValues.Remove("DeadlineResponserEmail");
@@ -1900,16 +1900,16 @@ namespace MelleRex.Handlers
                     string scriptName = jsNames[0].Replace("javascript:", string.Empty);
                     string[] args = jsNames[1].Trim(')').Replace("'", "").Split(',');
 
-                    IHTMLElement elementTempTemp = string.IsNullOrEmpty(action.Check) ?
+                    IHTMLElement checkSnapshot = string.IsNullOrEmpty(action.Check) ?
                         null : getHTMLElements(action.Check).First();
 
                     browser.Dispatcher.Invoke(() => browser.InvokeScript(scriptName, args));
 
                     // When Check is set, the step blocks until the checked element's HTML changes,
                     // polling every 200 ms with no timeout.
-                    if (elementTempTemp != null)
+                    if (checkSnapshot != null)
                     {
-                        while (CQuery.CompareInnerHtmlByElements(elementTempTemp, getHTMLElements(action.Check).First()))
+                        while (CQuery.CompareInnerHtmlByElements(checkSnapshot, getHTMLElements(action.Check).First()))
                         {
                             Thread.Sleep(200);
                         }
@@ -1926,13 +1926,13 @@ namespace MelleRex.Handlers
                     string scriptName = jsNames[0].Trim().Replace("javascript:", String.Empty).Trim();
                     string[] args = jsNames[1].Trim(')').Replace("'", "").Split(',');
 
-                    IHTMLElement elementTempTemp = string.IsNullOrEmpty(action.Check) ?
+                    IHTMLElement checkSnapshot = string.IsNullOrEmpty(action.Check) ?
                         null : getHTMLElements(action.Check).First();
 
                     browser.Dispatcher.Invoke(() => browser.InvokeScript(scriptName, args));
-                    if (elementTempTemp != null)
+                    if (checkSnapshot != null)
                     {
-                        while (CQuery.CompareInnerHtmlByElements(elementTempTemp, getHTMLElements(action.Check).First()))
+                        while (CQuery.CompareInnerHtmlByElements(checkSnapshot, getHTMLElements(action.Check).First()))
                         {
                             Thread.Sleep(200);
                         }
@@ -2027,14 +2027,14 @@ namespace MelleRex.Handlers
         {
             // Taking the Check snapshot before the click is what lets the loop below detect the
             // change the click causes. First() throws when nothing matches Check.
-            IHTMLElement elementTemp = action.Check != null ? getHTMLElements(action.Check).First() : null;
+            IHTMLElement checkSnapshot = action.Check != null ? getHTMLElements(action.Check).First() : null;
             IHTMLElement element = action.Index < 0 ? getHTMLElements(action.Where).FirstOrDefault() : getHTMLElements(action.Where)?[action.Index];
             if (element != null)
             {
                 element.click();
-                if (elementTemp != null)
+                if (checkSnapshot != null)
                 {
-                    while (CQuery.CompareInnerHtmlByElements(elementTemp, getHTMLElements(action.Check).First()))
+                    while (CQuery.CompareInnerHtmlByElements(checkSnapshot, getHTMLElements(action.Check).First()))
                     {
                         Thread.Sleep(200);
                     }
@@ -2060,36 +2060,36 @@ namespace MelleRex.Handlers
         /// </summary>
         private bool executeIf(Action action)
         {
-            string breakline = Regex.Matches(action.Value, "([!=_<>]{1,2}=?)|\\d+")
+            string comparison = Regex.Matches(action.Value, "([!=_<>]{1,2}=?)|\\d+")
                 .Cast<Match>().Select(match => match.Value).First();
             // Splitting on the operator and dropping empty parts means "==x" yields a single part,
             // which is then compared against the element text.
-            string[] parts = action.Value.Split(new string[] { breakline }, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = action.Value.Split(new string[] { comparison }, StringSplitOptions.RemoveEmptyEntries);
 
-            string respectively = string.Empty;
+            string leftSide = string.Empty;
             if (parts.Count() > 0)
             {
-                respectively = action.ReplaceWithDictionary(parts[0], DictionaryValues);
-                respectively = respectively.Replace(breakline, string.Empty);
+                leftSide = action.ReplaceWithDictionary(parts[0], DictionaryValues);
+                leftSide = leftSide.Replace(comparison, string.Empty);
             }
 
             IHTMLElement element = getHTMLElements(action.Where).FirstOrDefault();
             if (element != null)
             {
                 string elementValue = element.innerText;
-                bool eq = elementValue == respectively;
+                bool eq = elementValue == leftSide;
                 int count = parts.Count();
 
                 // "=_=" is always true. "==" holds when the page element's text equals the
                 // expanded left side, or when the two expanded sides are equal. "===" and "!=="
                 // treat the left side as a regex over the element text. "!=" compares the text
                 // directly.
-                if (breakline == "=_=" ||
-                   (breakline == "==" && element.innerText == respectively) ||
-                   (breakline == "==" && parts.Count() > 1 && action.ReplaceWithDictionary(parts[0], DictionaryValues) == action.ReplaceWithDictionary(parts[1], DictionaryValues)) ||
-                   (breakline == "===" && Regex.IsMatch(element.innerText, respectively)) ||
-                   (breakline == "!=" && element.innerText != respectively) ||
-                   (breakline == "!==" && !Regex.IsMatch(element.innerText, respectively)))
+                if (comparison == "=_=" ||
+                   (comparison == "==" && element.innerText == leftSide) ||
+                   (comparison == "==" && parts.Count() > 1 && action.ReplaceWithDictionary(parts[0], DictionaryValues) == action.ReplaceWithDictionary(parts[1], DictionaryValues)) ||
+                   (comparison == "===" && Regex.IsMatch(element.innerText, leftSide)) ||
+                   (comparison == "!=" && element.innerText != leftSide) ||
+                   (comparison == "!==" && !Regex.IsMatch(element.innerText, leftSide)))
                 {
                     action.ResultTrue.ForEach(a => { executeAction(a).Wait(); });
                     return true;
@@ -2326,13 +2326,13 @@ namespace MelleRex.Handlers
             {
                 // Trim('{') then Trim('}') also strips doubled braces, so "{{$_Now.1}}" and
                 // "{$_Now.1}" both look up "$_Now.1".
-                string afterRemoved = part.Trim('{').Trim('}');
+                string tokenName = part.Trim('{').Trim('}');
                 string preview = string.Empty;
 
                 // Date tokens: "$_Now.N" gives N business days ahead, "$_Now" or "$_Now.0" gives
                 // today, and "$_Now<14?0:1" picks the left count when the current hour passes the
                 // test and the right count otherwise.
-                if (Regex.IsMatch(afterRemoved, @"\$_Now"))
+                if (Regex.IsMatch(tokenName, @"\$_Now"))
                 {
                     //{{$_Now.1}}         Dia Útil
                     //{{$_Now.0}}   Hoje
@@ -2340,40 +2340,40 @@ namespace MelleRex.Handlers
 
                     DateTime now = DateTime.Now;
                     int count = 0;
-                    string[] tp = afterRemoved.Split('?');
-                    if (tp.Count() == 1)
+                    string[] ternaryParts = tokenName.Split('?');
+                    if (ternaryParts.Count() == 1)
                     {
-                        if (Regex.IsMatch(tp[0], @"\."))
+                        if (Regex.IsMatch(ternaryParts[0], @"\."))
                         {
                             // The count is the text after the last dot, so "$_Now.3" gives 3. Text
                             // there that is not a number throws FormatException.
-                            count = int.Parse(afterRemoved.Split('.').Last());
+                            count = int.Parse(tokenName.Split('.').Last());
                         }
                     }
                     else
                     {
                         // Finds the operator in the hour test. First() throws when no operator is
                         // present, for example "$_Now?0:1".
-                        string breakline = Regex.Matches(tp[0], "([!=<>]{1,2}[<>=]?)")
+                        string comparison = Regex.Matches(ternaryParts[0], "([!=<>]{1,2}[<>=]?)")
                             .Cast<Match>().Select(match => match.Value).First();
-                        string[] valueParams = tp[0].Split(new string[] { breakline }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] valueParams = ternaryParts[0].Split(new string[] { comparison }, StringSplitOptions.RemoveEmptyEntries);
                         // valueParams[1] is the hour on the right of the operator. For "$_Now<14",
                         // splitting on "<" gives ["$_Now", "14"].
                         var valueParamsHour = int.Parse(valueParams[1]);
-                        var valueActions = tp[1].Split(new char[] { ':' });
+                        var dayCounts = ternaryParts[1].Split(new char[] { ':' });
 
-                        if (breakline == "==" && now.Hour == valueParamsHour ||
-                                breakline == "!=" && now.Hour != valueParamsHour ||
-                                breakline == "<=" && now.Hour <= valueParamsHour ||
-                                breakline == ">=" && now.Hour >= valueParamsHour ||
-                                breakline == ">" && now.Hour > valueParamsHour ||
-                                breakline == "<" && now.Hour < valueParamsHour)
+                        if (comparison == "==" && now.Hour == valueParamsHour ||
+                                comparison == "!=" && now.Hour != valueParamsHour ||
+                                comparison == "<=" && now.Hour <= valueParamsHour ||
+                                comparison == ">=" && now.Hour >= valueParamsHour ||
+                                comparison == ">" && now.Hour > valueParamsHour ||
+                                comparison == "<" && now.Hour < valueParamsHour)
                         {
-                            count = int.Parse(valueActions[0]);
+                            count = int.Parse(dayCounts[0]);
                         }
                         else
                         {
-                            count = int.Parse(valueActions[1]);
+                            count = int.Parse(dayCounts[1]);
 
                         }
                     }
@@ -2386,16 +2386,16 @@ namespace MelleRex.Handlers
                 // A key whose value is null or empty makes the token vanish. A key with a value is
                 // appended after any date preview, so a key that is also a date token would yield
                 // both.
-                if (DictionaryValues.ContainsKey(afterRemoved))
+                if (DictionaryValues.ContainsKey(tokenName))
                 {
-                    if (string.IsNullOrEmpty(DictionaryValues[afterRemoved]))
+                    if (string.IsNullOrEmpty(DictionaryValues[tokenName]))
                     {
                         part = string.Empty;
                     }
                     else
                     {
                         // The two date inputs get the business-day shift of Action.ReplaceWithDictionary.
-                        preview += new Action { Where = action.Where }.ReplaceWithDictionary("{" + afterRemoved + "}", DictionaryValues);
+                        preview += new Action { Where = action.Where }.ReplaceWithDictionary("{" + tokenName + "}", DictionaryValues);
                     }
                 }
 
@@ -2439,14 +2439,14 @@ namespace MelleRex.Handlers
             }
             else
             {
-                int max = 0;
+                int weekdaysMoved = 0;
                 // Negative counts walk backwards one calendar day at a time and count only
                 // weekdays, so -1 from a Monday lands on the previous Friday.
-                while (max > day)
+                while (weekdaysMoved > day)
                 {
                     result = result.AddDays(-1);
                     if (Shift.isDuringTheWeek(result))
-                        max--;
+                        weekdaysMoved--;
                 }
             }
 
