@@ -1555,9 +1555,9 @@ namespace MelleRex.Handlers
                 case "READJSON":
                     return readJson(action);
                 case "SPECIAL":
-                    return special(action);
+                    return readTabSeparatedExport(action);
                 case "SPECIAL2":
-                    return special2(action);
+                    return readJsonFileRows(action);
                 case "READDOWNLOAD":
                     return readResultsFromDownloadFile(action);
                 case "FILL":
@@ -1629,7 +1629,7 @@ namespace MelleRex.Handlers
         /// Loads rows from a fixed JSON file; each SearchElement's Where is used as the key into
         /// each row, and a missing key makes the step return false.
         /// </summary>
-        private bool special2(Action action)
+        private bool readJsonFileRows(Action action)
         {
             try
             {
@@ -1661,7 +1661,7 @@ namespace MelleRex.Handlers
         /// column index, and "-1" gives an empty value. A non-numeric or out-of-range index throws,
         /// the step returns false, and rows already added are kept.
         /// </summary>
-        private bool special(Action action)
+        private bool readTabSeparatedExport(Action action)
         {
             try
             {
