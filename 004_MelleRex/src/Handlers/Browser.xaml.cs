@@ -80,10 +80,8 @@ namespace MelleRex.Handlers
             // Add event handlers.
 
             WebBrowser tempBrowser = new WebBrowser() { Name = "browser" };
-            DockPanel _tempHolder = _holder;
-            _tempHolder.Children.Clear();
-            _tempHolder.Children.Add(tempBrowser);
-            browser = null;
+            _holder.Children.Clear();
+            _holder.Children.Add(tempBrowser);
             browser = tempBrowser;
 
             // Configurando o browser
@@ -349,7 +347,6 @@ namespace MelleRex.Handlers
                 });
 
                 string dirAppPath = Environment.CurrentDirectory;
-                StringReader reader = new StringReader(string.Join("/", dirAppPath, "Persistence/orgao.json"));
                 string json = File.ReadAllText(dirAppPath + @"\Persistence\" + "orgao.json");
                 List<Orgao> orgaos = JsonConvert.DeserializeObject<List<Orgao>>(json);
 
@@ -417,7 +414,6 @@ namespace MelleRex.Handlers
                 });
 
                 string dirAppPath = Environment.CurrentDirectory;
-                StringReader reader = new StringReader(string.Join("/", dirAppPath, "Persistence/orgao.json"));
                 string json = File.ReadAllText(dirAppPath + @"\Persistence\" + "orgao.json");
                 List<Orgao> orgaos = JsonConvert.DeserializeObject<List<Orgao>>(json);
               
@@ -681,8 +677,6 @@ namespace MelleRex.Handlers
             });
             main = new Thread(() =>
             {
-                bool executeAllActions = true;
-
                 foreach (ActionsElement actionsElement in Source.ActionsElements)
                 {
                     foreach (Action action in actionsElement.Actions)
@@ -1119,8 +1113,6 @@ namespace MelleRex.Handlers
 
                     string from = "consultas@lawoffice.example";
                     string dest = activity.EmailTo ?? "consultas@lawoffice.example";
-                    string subjectToSend = subject;
-                    string bodyToSend = emailText;
                     string eml_temp_path = "C:\\Temp\\Email";
                     Directory.CreateDirectory(eml_temp_path);
 
@@ -1129,7 +1121,7 @@ namespace MelleRex.Handlers
                     // concurrent writers there could be mixed up.
                     using (SmtpClient smtpClient = new SmtpClient())
                     {
-                        MailMessage mail = new MailMessage(from, dest, subjectToSend, bodyToSend);
+                        MailMessage mail = new MailMessage(from, dest, subject, emailText);
                         mail.IsBodyHtml = true;
                         mail.BodyEncoding = Encoding.UTF8;
                         smtpClient.UseDefaultCredentials = true;
@@ -1147,8 +1139,7 @@ namespace MelleRex.Handlers
 
                     //Pegar último
                     System.IO.FileInfo file_email_generated = new DirectoryInfo(eml_temp_path).GetFiles().OrderByDescending(f => f.LastWriteTime).First();
-                    spFile = null;
-                    spFile = sharepointManager.UploadFile(sharepointFolder, $"{subjectToSend}.eml", file_email_generated.FullName);
+                    spFile = sharepointManager.UploadFile(sharepointFolder, $"{subject}.eml", file_email_generated.FullName);
                     if (spFile == null)
                     {
                         activity.UpdateActivitySycn(3);
@@ -1185,8 +1176,7 @@ namespace MelleRex.Handlers
                     return;
                 }
                 bool executeAllActions = true;
-                List<Action> actions = new List<Action>();
-                actions = Source.BlockElements.Where(be => be.Name == "CreateActivity").FirstOrDefault().Actions;   
+                List<Action> actions = Source.BlockElements.Where(be => be.Name == "CreateActivity").FirstOrDefault().Actions;   
 
                 // Precedence for where the new activity goes: parent activity, then case, then
                 // process.
@@ -1260,8 +1250,7 @@ namespace MelleRex.Handlers
                     return;
                 }
                 bool executeAllActions = true;
-                List<Action> actions = new List<Action>();
-                actions = Source.BlockElements.Where(be => be.Name == "CreateCase").FirstOrDefault().Actions;
+                List<Action> actions = Source.BlockElements.Where(be => be.Name == "CreateCase").FirstOrDefault().Actions;
 
                 var html = new HtmlDocument();
                 html.LoadHtml(activity.EmailContent);
@@ -1320,8 +1309,7 @@ namespace MelleRex.Handlers
                     return;
                 }
                 bool executeAllActions = true;
-                List<Action> actions = new List<Action>();
-                actions = Source.BlockElements.Where(be => be.Name == "CloseCase").FirstOrDefault().Actions;
+                List<Action> actions = Source.BlockElements.Where(be => be.Name == "CloseCase").FirstOrDefault().Actions;
 
 
                 var html = new HtmlDocument();
@@ -1871,7 +1859,6 @@ namespace MelleRex.Handlers
                         HtmlDocument doc = new HtmlDocument();
                         doc.LoadHtml(element.Value);
                         element.Value = doc.DocumentNode.InnerText;
-                        doc = null;
                     }
 
                     listElements.Add(new Element(element.Name, element.Where, element.Value, element.GoTo, element.IsHtml, element.Attribute));
@@ -1956,7 +1943,6 @@ namespace MelleRex.Handlers
             {
                 listElement.ForEach(element =>
                 {
-                    string value = ReplaceActionsValue(action);
                     element.setAttribute("value", ReplaceActionsValue(action), 1);
 
                 });
@@ -1991,7 +1977,6 @@ namespace MelleRex.Handlers
                     break;
             }
 
-            bool va = bool.Parse(val);
             (element as HTMLInputElement).@checked = bool.Parse(val);
 
             return true;
@@ -2076,10 +2061,6 @@ namespace MelleRex.Handlers
             IHTMLElement element = getHTMLElements(action.Where).FirstOrDefault();
             if (element != null)
             {
-                string elementValue = element.innerText;
-                bool eq = elementValue == leftSide;
-                int count = parts.Count();
-
                 // "=_=" is always true. "==" holds when the page element's text equals the
                 // expanded left side, or when the two expanded sides are equal. "===" and "!=="
                 // treat the left side as a regex over the element text. "!=" compares the text
@@ -2151,8 +2132,7 @@ namespace MelleRex.Handlers
             {
                 foreach (Action innerAction in action.InnerActions)
                 {
-                    bool executeAllActions = await executeAction(innerAction);
-                    if (executeAllActions == false)
+                    if (await executeAction(innerAction) == false)
                     {
                         value = false;
                         break;
@@ -2230,10 +2210,7 @@ namespace MelleRex.Handlers
 
                     if (action.Attribute != null)
                     {
-
-                        string encodeSring = (string)element.getAttribute(action.Attribute, 0);
-
-                        DictionaryValues.Add(action.Value, encodeSring);
+                        DictionaryValues.Add(action.Value, (string)element.getAttribute(action.Attribute, 0));
                     }
                     else
                     {
@@ -2418,7 +2395,6 @@ namespace MelleRex.Handlers
                    value = Regex.Replace(value, strings[0], strings[1]);
                });
             }
-            value.Substring(0, Math.Min(value.Length, Math.Max(action.MaxLength, 0)));
             // MaxLength of zero or less means no limit. A positive value truncates, for example 5
             // turns "Publicação" into "Publi".
             return action.MaxLength > 0 ? value.Substring(0, Math.Min(value.Length, action.MaxLength)) : value;
