@@ -177,8 +177,7 @@ namespace MelleRex.Handlers
 
         private void Browser_LayoutUpdated(object sender, EventArgs e)
         {
-            HTMLDocument document = null;
-            document = (HTMLDocument)browser.Document;
+            HTMLDocument document = (HTMLDocument)browser.Document;
             browser.LayoutUpdated -= Browser_LayoutUpdated;
         }
 
