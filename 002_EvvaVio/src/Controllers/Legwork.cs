@@ -249,7 +249,7 @@ namespace EvvaVio.Controllers
                 // Immediate filter is kept.
                 Hypothesis hip = LegworkFilters.Immediate.Go(nearest, found, hypothesis);
 
-                fields.Add(new Output.Field(intent.Name, intent.FullName, intent.SearchOptions.ContentType.Type, intent.Export, intent.Verification, hip != null ? true : false, hip != null ? hip.Value : string.Empty, hip != null ? hip.Quality : 0, hip != null ? hip.Location : null));
+                fields.Add(new Output.Field(intent.Name, intent.FullName, intent.SearchOptions.ContentType.Type, intent.Export, intent.Verification, hip != null, hip != null ? hip.Value : string.Empty, hip != null ? hip.Quality : 0, hip != null ? hip.Location : null));
             }
             else if (hypothesis.Count > 0)
             {
@@ -269,7 +269,7 @@ namespace EvvaVio.Controllers
                 
                 Hypothesis higher = LegworkFilters.Quality.Higher(hypothesis);
 
-                fields.Add(new Output.Field(intent.Name, intent.FullName, intent.SearchOptions.ContentType.Type, intent.Export, intent.Verification, higher != null ? true : false, higher != null ? higher.Value : string.Empty, higher != null ? higher.Quality : 0, higher != null ? higher.Location : null));
+                fields.Add(new Output.Field(intent.Name, intent.FullName, intent.SearchOptions.ContentType.Type, intent.Export, intent.Verification, higher != null, higher != null ? higher.Value : string.Empty, higher != null ? higher.Quality : 0, higher != null ? higher.Location : null));
             }
             else
             {
